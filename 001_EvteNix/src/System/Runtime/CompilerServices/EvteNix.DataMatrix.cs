@@ -1,0 +1,485 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class | AttributeTargets.Assembly), ComVisible(false)]
+    public sealed class ExtensionAttribute : Attribute
+    {
+        public ExtensionAttribute()
+        {
+        }
+    }
+}
+namespace EvteNix
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Diagnostics.CodeAnalysis;
+    using System.Drawing.Drawing2D;
+    using System.Drawing.Imaging;
+    using System.Drawing.Printing;
+    using System.Globalization;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using System.Runtime.Versioning;
+    using System.Text;
+    using System.Text.RegularExpressions;
+
+    internal struct AiNumber
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly int ai;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly string dataContent;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly string dataTitle;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly int minLengthNumeric;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly int maxLengthNumeric;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly int minLengthText;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly int maxLengthText;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly bool addDigitToAi;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly bool mustUseFnc1;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly bool requiresCheckDigit;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly int checkDigitPosition;
+        public int Ai => ai;
+        public string AiAsText
+        {
+            get
+            {
+                if (this.Ai > 9)
+                {
+                    return this.Ai.ToString();
+                }
+                return (f.ex("", 59938) + this.Ai.ToString());
+            }
+        }
+
+        public string DataContent => dataContent;
+
+        public string DataTitle => dataTitle;
+
+        public int MinLengthNumeric => minLengthNumeric;
+
+        public int MaxLengthNumeric => maxLengthNumeric;
+
+        public int MinLengthText => minLengthText;
+
+        public int MaxLengthText => maxLengthText;
+
+        public bool AddDigitToAi => addDigitToAi;
+
+        public bool MustUseFnc1 => mustUseFnc1;
+
+        public bool RequiresCheckDigit => requiresCheckDigit;
+
+        public int CheckDigitPosition => checkDigitPosition;
+
+        public AiNumber(int ai, int minLengthNumeric, int maxLengthNumeric, int minLengthText, int maxLengthText, string title, string content) : this(ai, minLengthNumeric, maxLengthNumeric, minLengthText, maxLengthText, title, content, false, 0)
+        {
+        }
+
+        public AiNumber(int ai, int minLengthNumeric, int maxLengthNumeric, int minLengthText, int maxLengthText, string title, string content, bool addDigitToAi) : this(ai, minLengthNumeric, maxLengthNumeric, minLengthText, maxLengthText, title, content, addDigitToAi, 0)
+        {
+        }
+
+        public AiNumber(int ai, int minLengthNumeric, int maxLengthNumeric, int minLengthText, int maxLengthText, string title, string content, int checkDigitPosition) : this(ai, minLengthNumeric, maxLengthNumeric, minLengthText, maxLengthText, title, content, false, checkDigitPosition)
+        {
+        }
+
+        public AiNumber(int ai, int minLengthNumeric, int maxLengthNumeric, int minLengthText, int maxLengthText, string title, string content, bool addDigitToAi, int checkDigitPosition)
+        {
+            this.ai = ai;
+            this.dataContent = content;
+            this.dataTitle = title;
+            this.minLengthNumeric = minLengthNumeric;
+            this.maxLengthNumeric = maxLengthNumeric;
+            this.minLengthText = minLengthText;
+            this.maxLengthText = maxLengthText;
+            this.addDigitToAi = addDigitToAi;
+            int num = ai;
+            if (ai > 0x3e7)
+            {
+                num = ai / 100;
+            }
+            else if (ai > 99)
+            {
+                num = ai / 10;
+            }
+            bool flag = false;
+            foreach (int num2 in Gs1AppIdentifiers.aw)
+            {
+                if (object.Equals(num2, num))
+                {
+                    flag = true;
+                    break;
+                }
+            }
+            this.mustUseFnc1 = !flag;
+            this.requiresCheckDigit = checkDigitPosition > 0;
+            this.checkDigitPosition = checkDigitPosition;
+        }
+    }
+
+    internal class BarcodeData
+    {
+        public const int FunctionChar1 = 0x3e9;
+        public const int FunctionChar2 = 0x3ea;
+        public const int FunctionChar3 = 0x3eb;
+        public const int FunctionChar4 = 0x3ec;
+        public const int FunctionChar5 = 0x3ed;
+        public const int EciMarker = 0x7d1;
+        public const int StructuredAppendMarker = 0x7d2;
+        public const int ReaderProgrammingMarker = 0x7d3;
+        public const int Macro05Marker = 0x7d5;
+        public const int Macro06Marker = 0x7d6;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private bool containsEci;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private bool containsStructuredAppend;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private bool containsMacroChar;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private bool containsReaderProgrammingChar;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private List<int> theInts;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private List<int> theIntsWithOptionalCheckDigit;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string displayText;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private string inputText;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private Encoding characterOutputEncoding;
+        public bool ContainsEci
+        {
+            get
+            {
+                return this.containsEci;
+            }
+            private set
+            {
+                this.containsEci = value;
+            }
+        }
+
+        public bool ContainsStructuredAppend
+        {
+            get
+            {
+                return this.containsStructuredAppend;
+            }
+            private set
+            {
+                this.containsStructuredAppend = value;
+            }
+        }
+
+        public bool ContainsMacroChar
+        {
+            get
+            {
+                return this.containsMacroChar;
+            }
+            private set
+            {
+                this.containsMacroChar = value;
+            }
+        }
+
+        public bool ContainsReaderProgrammingChar
+        {
+            get
+            {
+                return this.containsReaderProgrammingChar;
+            }
+            private set
+            {
+                this.containsReaderProgrammingChar = value;
+            }
+        }
+
+        public List<int> TheInts
+        {
+            get
+            {
+                return this.theInts;
+            }
+            private set
+            {
+                this.theInts = value;
+            }
+        }
+
+        public List<int> TheIntsWithOptionalCheckDigit
+        {
+            get
+            {
+                return this.theIntsWithOptionalCheckDigit;
+            }
+            private set
+            {
+                this.theIntsWithOptionalCheckDigit = value;
+            }
+        }
+
+        public string DisplayText
+        {
+            get
+            {
+                return this.displayText;
+            }
+            private set
+            {
+                this.displayText = value;
+            }
+        }
+
+        public string InputText
+        {
+            get
+            {
+                return this.inputText;
+            }
+            private set
+            {
+                this.inputText = value;
+            }
+        }
+
+        public Encoding CharacterOutputEncoding
+        {
+            get
+            {
+                return this.characterOutputEncoding;
+            }
+            set
+            {
+                this.characterOutputEncoding = value;
+            }
+        }
+
+        public BarcodeData()
+        {
+            this.characterOutputEncoding = Encoding.UTF8;
+        }
+
+        public BarcodeData(BarcodeData b)
+        {
+            this.characterOutputEncoding = Encoding.UTF8;
+            this.TheInts = new List<int>(b.TheInts);
+            this.InputText = b.InputText;
+            this.DisplayText = b.DisplayText;
+        }
+
+        public void Set(string text, bool doFormatCode = true)
+        {
+            if (doFormatCode)
+            {
+                this.InputText = text;
+            }
+            this.TheInts = this.ReplaceSpecialChars(text);
+            this.DisplayText = GetReadableCharsOnly(this.TheInts);
+        }
+
+        public void Set(byte[] bytes)
+        {
+            this.TheInts.Clear();
+            foreach (byte num in bytes)
+            {
+                this.TheInts.Add(num);
+            }
+            this.DisplayText = GetReadableCharsOnly(this.TheInts);
+        }
+
+        public int this[int index]
+        {
+            get
+            {
+                return this.TheInts[index];
+            }
+        }
+
+        public char GetAtAsChar(int index)
+        {
+            return (char)this.TheInts[index];
+        }
+
+        public int GetAtAsDigit(int index)
+        {
+            return (this.TheInts[index] - 0x30);
+        }
+
+        public int GetLength()
+        {
+            return this.TheInts.Count;
+        }
+
+        public void SetTheIntsWithOptionalCheckDigit(bool checkDigitNeeded, char checkDigit, bool useCheckDigit)
+        {
+            if (checkDigitNeeded)
+            {
+                this.TheIntsWithOptionalCheckDigit = this.ReplaceSpecialChars(this.InputText + checkDigit);
+                this.DisplayText = GetReadableCharsOnly(useCheckDigit ? this.TheIntsWithOptionalCheckDigit : this.TheInts);
+            }
+            else
+            {
+                this.DisplayText = GetReadableCharsOnly(this.TheInts);
+            }
+        }
+
+        public void SetTheIntsWithOptionalCheckDigit(bool checkDigitNeeded, string checkDigit, bool useCheckDigit)
+        {
+            if (checkDigitNeeded)
+            {
+                this.TheIntsWithOptionalCheckDigit = this.ReplaceSpecialChars(this.InputText + checkDigit);
+                this.DisplayText = GetReadableCharsOnly(useCheckDigit ? this.TheIntsWithOptionalCheckDigit : this.TheInts);
+            }
+            else
+            {
+                this.DisplayText = GetReadableCharsOnly(this.TheInts);
+            }
+        }
+
+        private List<int> ReplaceSpecialChars(string txt)
+        {
+            List<int> list = new List<int>();
+            foreach (Match match in Regex.Matches(txt, f.ex("", 58672), RegexOptions.IgnoreCase))
+            {
+                if (string.IsNullOrEmpty(match.Value))
+                {
+                    continue;
+                }
+                if (match.Value.StartsWith(f.ex("", 58402), true, CultureInfo.InvariantCulture))
+                {
+                    int result = 0;
+                    if (int.TryParse(match.Value.Substring(2, 6), out result))
+                    {
+                        list.Add(0x7d1);
+                        list.Add(result);
+                        this.ContainsEci = true;
+                    }
+                    continue;
+                }
+                if (match.Value.StartsWith(f.ex("", 60934), true, CultureInfo.InvariantCulture))
+                {
+                    this.ContainsStructuredAppend = true;
+                    list.Add(0x7d2);
+                    int num2 = 0;
+                    if (int.TryParse(match.Value.Substring(2, 2), out num2))
+                    {
+                        list.Add(num2);
+                    }
+                    int num3 = 0;
+                    if (int.TryParse(match.Value.Substring(4, 2), out num3))
+                    {
+                        list.Add(num3);
+                    }
+                    int num4 = 0;
+                    if (int.TryParse(match.Value.Substring(6, 5), out num4))
+                    {
+                        list.Add(num4);
+                    }
+                    continue;
+                }
+                if (match.Value.Equals(f.ex("", 58800), StringComparison.InvariantCultureIgnoreCase))
+                {
+                    list.Add(0x7d5);
+                    this.ContainsMacroChar = true;
+                    continue;
+                }
+                if (match.Value.Equals(f.ex("", 60587), StringComparison.InvariantCultureIgnoreCase))
+                {
+                    list.Add(0x7d6);
+                    this.ContainsMacroChar = true;
+                    continue;
+                }
+                if (match.Value.Equals(f.ex("", 58397), StringComparison.InvariantCultureIgnoreCase))
+                {
+                    list.Add(0x7d3);
+                    this.ContainsReaderProgrammingChar = true;
+                    continue;
+                }
+                this.SpecialCharToInt(list, match.Value);
+            }
+            return list;
+        }
+
+        private static string GetReadableCharsOnly(IEnumerable<int> b)
+        {
+            StringBuilder builder = new StringBuilder();
+            foreach (int num in b)
+            {
+                if ((num >= 0x20) && (num <= 0x7e))
+                {
+                    builder.Append((char)num);
+                }
+            }
+            return builder.ToString();
+        }
+
+        private void SpecialCharToInt(List<int> list, string text)
+        {
+            if (text[0] != '^')
+            {
+                if (this.CharacterOutputEncoding == null)
+                {
+                    list.Add(text[0]);
+                }
+                else
+                {
+                    byte[] bytes = this.CharacterOutputEncoding.GetBytes(text[0].ToString());
+                    foreach (byte num in bytes)
+                    {
+                        list.Add(num);
+                    }
+                }
+                return;
+            }
+            if (text == f.ex("", 62103) || text == f.ex("", 60946))
+            {
+                list.Add(0x5e);
+                return;
+            }
+            if (text == f.ex("", 62061) || text == f.ex("", 60594))
+            {
+                list.Add(FunctionChar1);
+                return;
+            }
+            if (text == f.ex("", 59530) || text == f.ex("", 59209))
+            {
+                list.Add(FunctionChar2);
+                return;
+            }
+            if (text == f.ex("", 62770) || text == f.ex("", 57725))
+            {
+                list.Add(FunctionChar3);
+                return;
+            }
+            if (text == f.ex("", 62825) || text == f.ex("", 62362))
+            {
+                list.Add(FunctionChar4);
+                return;
+            }
+            int value = 0;
+            if (int.TryParse(text.Substring(1, 3), out value))
+            {
+                list.Add(value);
+            }
+            else
+            {
+                list.Add(-1);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace EvteNix
+{
+    enum Gs1AiTextFormat
+    {
+        Unformatted = 0,
+        Bracketed = 1,
+        Parenthesized = 2,
+        Spaced = 3,
+    }
+}
