@@ -26,6 +26,7 @@ namespace EvteNix
         public static string GetAsQrInputString(string input)
         {
             string s = GetAsCode128InputString(input);
+            if (string.IsNullOrEmpty(s)) return "";
             return s.Remove(0, 3);      // remove FNC1
         }
 

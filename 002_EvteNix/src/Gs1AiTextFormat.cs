@@ -7,6 +7,10 @@ namespace EvteNix
         Bracketed,
         Compact,
         Spaced,
+        Question = Plain,
+        Parenthesis = Bracketed,
+        Unspaced = Compact,
+        Axial = Spaced,
     }
     //-----------------------------------------------------------------------------------------------
 }

@@ -4,7 +4,7 @@ namespace EvteNix
 {
     static class MyExtensions
     {
-        public static Double MyMin(this Double[] data)
+        public static Double MyMin(params Double[] data)
         {
             Double min = Double.MaxValue;
 

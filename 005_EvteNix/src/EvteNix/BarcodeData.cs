@@ -9,7 +9,7 @@ namespace EvteNix
 {
     internal class BarcodeData
     {
-        public enum Symbology { Gs1128, Pdf417, QrCode, AztecCode }
+        public enum Symbology { Gs1128, Pdf417, QrCode, AztecCode, ECC200DataMatrix, PDF417 = Pdf417 }
         private readonly Symbology _symbology;
 
         public const int Fnc1ForCode128 = 1001;
@@ -96,6 +96,10 @@ namespace EvteNix
         public BarcodeData(Symbology symbology)
         {
             _symbology = symbology;
+        }
+
+        public BarcodeData() : this(Symbology.Gs1128)
+        {
         }
 
         public BarcodeData(BarcodeData barcodeData)

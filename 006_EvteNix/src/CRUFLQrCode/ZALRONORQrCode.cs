@@ -182,7 +182,7 @@ namespace CRUFLQrCode
 
             // handle special processing on bill headers
             if ((strHexArrayInput != null) && (strHexArrayInput.Length > 0) && (strHexArrayInput[0] == "BILLQR"))
-                return EncodeFromQrBillHexArray(partNum, strHexArrayInput, symbolSize, errorCorrectionLevel,
+                return EncodeFromQrBillHexArray(partNum, strHexArrayInput.Skip(1).ToArray(), symbolSize, errorCorrectionLevel,
                     allowSpecialChars, fnc1Mode, quietZoneWidth, borderWidth, characterInputEncoding, characterOutputEncoding);
 
             else

@@ -6,5 +6,9 @@ namespace EvteNix
         Bracketed = 1,
         Parenthesized = 2,
         Spaced = 3,
+        Question = Unformatted,
+        Parenthesis = Bracketed,
+        Unspaced = Parenthesized,
+        Axial = Spaced,
     }
 }

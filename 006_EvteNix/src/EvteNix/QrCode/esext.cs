@@ -19,6 +19,9 @@ namespace EvteNix.QrCode
     {
         NotUsed = 0, // Regular Barcode
         FirstPosition = 1,  // GS1 Compliant Barcode
-        SecondPosition = 2   // AIM Compliant Barcode
+        SecondPosition = 2,   // AIM Compliant Barcode
+        None = NotUsed,
+        First = FirstPosition,
+        Second = SecondPosition
     }
 }

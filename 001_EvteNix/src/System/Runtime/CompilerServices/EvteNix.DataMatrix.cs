@@ -117,7 +117,7 @@ namespace EvteNix
                 num = ai / 10;
             }
             bool flag = false;
-            foreach (int num2 in Gs1AppIdentifiers.aw)
+            foreach (int num2 in Gs1AppIdentifiers.AisWithNumericValuesLessThan100)
             {
                 if (object.Equals(num2, num))
                 {

@@ -1,0 +1,815 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace EvteNix.QrCode
+{
+  /// <summary>
+  /// QR Code encoder after ISO/IEC 18004: versions 1 to 40 of QR Code and, as versions 41 to 44, Micro QR M1 to M4.
+  /// The symbol comes back as a four-bit font string: 2 x 2 modules per character.
+  /// </summary>
+  internal class QrCode
+  {
+    private const int NumericMode = 0;
+    private const int AlphanumericMode = 1;
+    private const int ByteMode = 2;
+    private const string AlphanumericChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ $%*+-./:";
+
+    // Error correction codewords per block and number of blocks, by level (L, M, Q, H) and version (index 0 unused).
+    private static readonly int[][] EcCodewordsPerBlock =
+    {
+      new[] { 0, 7, 10, 15, 20, 26, 18, 20, 24, 30, 18, 20, 24, 26, 30, 22, 24, 28, 30, 28, 28, 28, 28, 30, 30, 26, 28, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30 },
+      new[] { 0, 10, 16, 26, 18, 24, 16, 18, 22, 22, 26, 30, 22, 22, 24, 24, 28, 28, 26, 26, 26, 26, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28, 28 },
+      new[] { 0, 13, 22, 18, 26, 18, 24, 18, 22, 20, 24, 28, 26, 24, 20, 30, 24, 28, 28, 26, 30, 28, 30, 30, 30, 30, 28, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30 },
+      new[] { 0, 17, 28, 22, 16, 22, 28, 26, 26, 24, 28, 24, 28, 22, 24, 24, 30, 28, 28, 26, 28, 30, 24, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30 },
+    };
+
+    private static readonly int[][] EcBlocks =
+    {
+      new[] { 0, 1, 1, 1, 1, 1, 2, 2, 2, 2, 4, 4, 4, 4, 4, 6, 6, 6, 6, 7, 8, 8, 9, 9, 10, 12, 12, 12, 13, 14, 15, 16, 17, 18, 19, 19, 20, 21, 22, 24, 25 },
+      new[] { 0, 1, 1, 1, 2, 2, 4, 4, 4, 5, 5, 5, 8, 9, 9, 10, 10, 11, 13, 14, 16, 17, 17, 18, 20, 21, 23, 25, 26, 28, 29, 31, 33, 35, 37, 38, 40, 43, 45, 47, 49 },
+      new[] { 0, 1, 1, 2, 2, 4, 4, 6, 6, 8, 8, 8, 10, 12, 16, 12, 17, 16, 18, 21, 20, 23, 23, 25, 27, 29, 34, 34, 35, 38, 40, 43, 45, 48, 51, 53, 56, 59, 62, 65, 68 },
+      new[] { 0, 1, 1, 2, 4, 4, 4, 5, 6, 8, 8, 11, 11, 16, 16, 18, 16, 19, 21, 25, 25, 25, 34, 30, 32, 35, 37, 40, 42, 45, 48, 51, 54, 57, 60, 63, 66, 70, 74, 77, 81 },
+    };
+
+    // Micro QR M1 to M4: data bits and error correction codewords by level (L, M, Q); M1 has error detection only.
+    private static readonly int[][] MicroDataBits = { new[] { 20 }, new[] { 40, 32 }, new[] { 84, 68 }, new[] { 128, 112, 80 } };
+    private static readonly int[][] MicroEcCodewords = { new[] { 2 }, new[] { 5, 6 }, new[] { 6, 8 }, new[] { 8, 10, 14 } };
+
+    // The format information's level bits for L, M, Q, H.
+    private static readonly int[] FormatLevelBits = { 1, 0, 3, 2 };
+
+    private bool[,] _modules;
+    private bool[,] _isFunction;
+    private int _size;
+
+    /// <summary>
+    /// 1 to 40 for QR Code, 41 to 44 for Micro QR M1 to M4: the smallest symbol to use.
+    /// </summary>
+    public int QrCodeVersion { get; set; } = 1;
+
+    /// <summary>
+    /// 1 to 4: L, M, Q, H.
+    /// </summary>
+    public int ErrorCorrectionLevel { get; set; } = 1;
+
+    /// <summary>
+    /// True hands the text to BarcodeData for its escape sequences; false encodes each character as it is.
+    /// </summary>
+    public bool AllowSpecialChars { get; set; } = true;
+
+    public Fnc1Mode Fnc1Mode { get; set; } = Fnc1Mode.None;
+
+    private int _borderWidth;
+    /// <summary>
+    /// Width in modules of the dark border around the symbol.
+    /// </summary>
+    public int BorderWidth
+    {
+      get { return _borderWidth; }
+      set { _borderWidth = Math.Max(value, 0); }
+    }
+
+    private int _quietZoneWidth;
+    /// <summary>
+    /// Width in modules of the light space around the symbol, inside the border; at least 1 where there is a border.
+    /// </summary>
+    public int QuietZoneWidth
+    {
+      get { return BorderWidth > 0 ? Math.Max(_quietZoneWidth, 1) : _quietZoneWidth; }
+      set { _quietZoneWidth = Math.Max(value, 0); }
+    }
+
+    /// <summary>
+    /// Encoding of the characters into bytes; null takes each character's own code.
+    /// </summary>
+    public Encoding CharacterOutputEncoding { get; set; } = Encoding.UTF8;
+
+    /// <summary>
+    /// Text placed between the output lines.
+    /// </summary>
+    public string LineTerminator { get; set; } = "\r\n";
+
+    public ErrorInfo Error { get; set; } = new ErrorInfo();
+
+    /// <summary>
+    /// Encodes the text into a QR Code font string, or returns "" and sets Error.
+    /// </summary>
+    public string Encode(string text)
+    {
+      Error.SetNone();
+      if (string.IsNullOrEmpty(text))
+        return Fail(1, ErrorDesc.EmptyInput);
+
+      int version = QrCodeVersion > 44 ? 40 : Math.Max(QrCodeVersion, 1);
+      int level = Math.Min(Math.Max(ErrorCorrectionLevel, 1), 4);
+      bool micro = version > 40;
+      Fnc1Mode fnc1 = Fnc1Mode;
+
+      if (fnc1 == Fnc1Mode.First)
+      {
+        text = Gs1128.GetAsQrInputString(text);
+        if (string.IsNullOrEmpty(text))
+          return Fail(2, ErrorDesc.Gs1TranslationFailed);
+      }
+
+      List<int> data = GetData(text);
+      if (data == null)
+        return "";
+      if (data[0] == BarcodeData.QrModeFnc1FirstPosition || data[0] == BarcodeData.QrModeFnc1SecondPosition)
+      {
+        fnc1 = data[0] == BarcodeData.QrModeFnc1FirstPosition ? Fnc1Mode.First : Fnc1Mode.Second;
+        data.RemoveAt(0);
+      }
+      if (micro && fnc1 != Fnc1Mode.None)
+        return Fail(6, ErrorDesc.NoFnc1InMicroQr);
+
+      int applicationIndicator = 0;
+      if (fnc1 == Fnc1Mode.Second)
+      {
+        if (data.Count >= 2 && data[0].IsDigit() && data[1].IsDigit())
+        {
+          applicationIndicator = (data[0] - '0') * 10 + data[1] - '0';
+          data.RemoveRange(0, 2);
+        }
+        else if (data.Count >= 1 && (data[0].IsUpperCaseLetter() || data[0].IsLowerCaseLetter()))
+        {
+          applicationIndicator = data[0] + 100;
+          data.RemoveAt(0);
+        }
+        else
+          return Fail(7, ErrorDesc.InvalidApplicationIndicator);
+      }
+      for (int i = 0; i < data.Count; i++)
+      {
+        if (data[i] == BarcodeData.Fnc1ForCode128)
+          data[i] = 0x1D;     // the FNC1 separator of GS1 data is GS
+        else if (data[i] < 0 || data[i] > 255)
+          return Fail(3, ErrorDesc.InvalidCharacter);
+      }
+
+      if (micro && (level == 4 || (version > 41 && level > MicroDataBits[version - 41].Length)))
+        return Fail(5, ErrorDesc.LevelNotInMicroQr);
+
+      for (int v = version; v <= (micro ? 44 : 40); v++)
+      {
+        if (v > 41 && level > MicroDataBits[v - 41].Length)
+          continue;
+        List<bool> bits = BuildBitStream(data, v, fnc1, applicationIndicator);
+        if (bits != null && bits.Count <= DataCapacityBits(v, level))
+        {
+          BuildMatrix(v, level, bits);
+          return EncodeIntoFontFourBit();
+        }
+      }
+      return Fail(4, ErrorDesc.DataTooLong);
+    }
+
+    /// <summary>
+    /// Prepares human-readable text of GS1 data.
+    /// </summary>
+    public static string FormatGs1Text(string text, Gs1AiTextFormat format, bool multiLine = false)
+    {
+      return Gs1128.EncodeText(text, format, multiLine);
+    }
+
+    private string Fail(int number, string description)
+    {
+      Error = new ErrorInfo { ErrorNumber = number, ErrorDescription = description };
+      return "";
+    }
+
+    private List<int> GetData(string text)
+    {
+      List<int> data;
+      if (AllowSpecialChars)
+      {
+        var barcodeData = new BarcodeData(BarcodeData.Symbology.QrCode) { CharacterOutputEncoding = CharacterOutputEncoding };
+        barcodeData.Set(text, true);
+        data = barcodeData.TheInts;
+      }
+      else
+      {
+        data = new List<int>();
+        foreach (char c in text)
+        {
+          if (CharacterOutputEncoding == null)
+            data.Add(c);
+          else
+            foreach (byte b in CharacterOutputEncoding.GetBytes(c.ToString()))
+              data.Add(b);
+        }
+      }
+      if (data.Count == 0)
+      {
+        Fail(3, ErrorDesc.NoData);
+        return null;
+      }
+      return data;
+    }
+
+    #region bit stream
+
+    private static bool IsMicro(int version)
+    {
+      return version > 40;
+    }
+
+    private static bool HasMode(int version, int mode)
+    {
+      return !IsMicro(version) || version - 41 >= mode;
+    }
+
+    private static int ModeIndicatorBits(int version)
+    {
+      return IsMicro(version) ? version - 41 : 4;
+    }
+
+    private static int ModeIndicator(int version, int mode)
+    {
+      return IsMicro(version) ? mode : 1 << mode;
+    }
+
+    private static int CountBits(int version, int mode)
+    {
+      if (IsMicro(version))
+        return version - 40 + (mode == NumericMode ? 2 : 1);
+      int range = version < 10 ? 0 : version < 27 ? 1 : 2;
+      switch (mode)
+      {
+        case NumericMode: return 10 + 2 * range;
+        case AlphanumericMode: return 9 + 2 * range;
+        default: return range == 0 ? 8 : 16;
+      }
+    }
+
+    private static bool CanEncode(int mode, int value, bool fnc1)
+    {
+      switch (mode)
+      {
+        case NumericMode: return value >= '0' && value <= '9';
+        // in FNC1 modes '%' stands for FNC1 in alphanumeric mode, so a '%' of the data goes in byte mode
+        case AlphanumericMode: return value < 128 && AlphanumericChars.IndexOf((char)value) >= 0 && !(fnc1 && value == '%');
+        default: return true;
+      }
+    }
+
+    private static int DataBits(int mode, int count)
+    {
+      switch (mode)
+      {
+        case NumericMode: return count / 3 * 10 + (count % 3 == 0 ? 0 : count % 3 * 3 + 1);
+        case AlphanumericMode: return count / 2 * 11 + count % 2 * 6;
+        default: return count * 8;
+      }
+    }
+
+    private static int DataCapacityBits(int version, int level)
+    {
+      if (IsMicro(version))
+        return MicroDataBits[version - 41][version == 41 ? 0 : level - 1];
+      return (TotalCodewords(version) - EcCodewordsPerBlock[level - 1][version] * EcBlocks[level - 1][version]) * 8;
+    }
+
+    private static int TotalCodewords(int version)
+    {
+      int modules = (16 * version + 128) * version + 64;
+      if (version >= 2)
+      {
+        int alignments = version / 7 + 2;
+        modules -= (25 * alignments - 10) * alignments - 55;
+        if (version >= 7)
+          modules -= 36;
+      }
+      return modules / 8;
+    }
+
+    private static void AppendBits(List<bool> bits, int value, int count)
+    {
+      for (int i = count - 1; i >= 0; i--)
+        bits.Add(((value >> i) & 1) != 0);
+    }
+
+    /// <summary>
+    /// The data as mode segments of this version, chosen to keep the bit stream short; null when the version
+    /// cannot encode a character.
+    /// </summary>
+    private static List<bool> BuildBitStream(List<int> data, int version, Fnc1Mode fnc1, int applicationIndicator)
+    {
+      var bits = new List<bool>();
+      if (fnc1 == Fnc1Mode.First)
+        AppendBits(bits, 5, 4);
+      else if (fnc1 == Fnc1Mode.Second)
+      {
+        AppendBits(bits, 9, 4);
+        AppendBits(bits, applicationIndicator, 8);
+      }
+
+      int[] modes = ChooseModes(data, version, fnc1 != Fnc1Mode.None);
+      if (modes == null)
+        return null;
+
+      for (int start = 0; start < data.Count;)
+      {
+        int mode = modes[start];
+        int end = start;
+        int maxCount = (1 << CountBits(version, mode)) - 1;
+        while (end < data.Count && modes[end] == mode && end - start < maxCount)
+          end++;
+
+        AppendBits(bits, ModeIndicator(version, mode), ModeIndicatorBits(version));
+        AppendBits(bits, end - start, CountBits(version, mode));
+        if (mode == NumericMode)
+        {
+          for (int i = start; i < end; i += 3)
+          {
+            int n = Math.Min(3, end - i);
+            int value = 0;
+            for (int j = i; j < i + n; j++)
+              value = value * 10 + data[j] - '0';
+            AppendBits(bits, value, n * 3 + 1);
+          }
+        }
+        else if (mode == AlphanumericMode)
+        {
+          for (int i = start; i < end; i += 2)
+          {
+            int value = AlphanumericChars.IndexOf((char)data[i]);
+            if (i + 1 < end)
+              AppendBits(bits, value * 45 + AlphanumericChars.IndexOf((char)data[i + 1]), 11);
+            else
+              AppendBits(bits, value, 6);
+          }
+        }
+        else
+        {
+          for (int i = start; i < end; i++)
+            AppendBits(bits, data[i], 8);
+        }
+        start = end;
+      }
+      return bits;
+    }
+
+    /// <summary>
+    /// The mode of each character, by the shortest path through the modes, costs counted in sixths of a bit.
+    /// </summary>
+    private static int[] ChooseModes(List<int> data, int version, bool fnc1)
+    {
+      const int Unreachable = int.MaxValue / 2;
+      int[] charCost = { 20, 33, 48 };
+      int[] headCost = new int[3];
+      for (int m = 0; m < 3; m++)
+        headCost[m] = (ModeIndicatorBits(version) + CountBits(version, m)) * 6;
+
+      int n = data.Count;
+      int[,] from = new int[n, 3];
+      int[] cost = new int[3];
+      for (int m = 0; m < 3; m++)
+        cost[m] = HasMode(version, m) ? headCost[m] : Unreachable;
+
+      for (int i = 0; i < n; i++)
+      {
+        int[] next = new int[3];
+        for (int m = 0; m < 3; m++)
+        {
+          next[m] = Unreachable;
+          if (!HasMode(version, m) || !CanEncode(m, data[i], fnc1))
+            continue;
+          next[m] = cost[m] + charCost[m];
+          from[i, m] = m;
+          for (int k = 0; k < 3; k++)
+          {
+            int switched = (cost[k] + 5) / 6 * 6 + headCost[m] + charCost[m];
+            if (k != m && cost[k] < Unreachable && switched < next[m])
+            {
+              next[m] = switched;
+              from[i, m] = k;
+            }
+          }
+        }
+        cost = next;
+      }
+
+      int mode = 0;
+      for (int m = 1; m < 3; m++)
+        if (cost[m] < cost[mode])
+          mode = m;
+      if (cost[mode] >= Unreachable)
+        return null;
+
+      int[] modes = new int[n];
+      for (int i = n - 1; i >= 0; i--)
+      {
+        modes[i] = mode;
+        mode = from[i, mode];
+      }
+      return modes;
+    }
+
+    #endregion
+
+    #region codewords
+
+    private static byte[] GetDataCodewords(List<bool> bits, int version, int level)
+    {
+      int capacity = DataCapacityBits(version, level);
+      int terminator = IsMicro(version) ? 3 + 2 * (version - 41) : 4;
+      AppendBits(bits, 0, Math.Min(terminator, capacity - bits.Count));
+      while (bits.Count % 8 != 0)
+        bits.Add(false);
+
+      byte[] codewords = new byte[(capacity + 7) / 8];
+      for (int i = 0; i < bits.Count; i++)
+        if (bits[i])
+          codewords[i / 8] |= (byte)(0x80 >> (i % 8));
+      // pad codewords alternate 11101100 and 00010001; a last four-bit codeword (M1, M3) stays 0000
+      int last = capacity % 8 == 0 ? codewords.Length : codewords.Length - 1;
+      for (int i = bits.Count / 8, pad = 0; i < last; i++, pad++)
+        codewords[i] = (byte)(pad % 2 == 0 ? 0xEC : 0x11);
+      return codewords;
+    }
+
+    private static int GfMultiply(int x, int y)
+    {
+      int z = 0;
+      for (int i = 7; i >= 0; i--)
+      {
+        z = (z << 1) ^ ((z >> 7) * 0x11D);
+        z ^= ((y >> i) & 1) * x;
+      }
+      return z;
+    }
+
+    /// <summary>
+    /// Reed-Solomon error correction codewords over GF(256) with the polynomial 0x11D.
+    /// </summary>
+    private static byte[] ReedSolomon(byte[] data, int offset, int length, int degree)
+    {
+      // generator polynomial (x - 2^0)(x - 2^1)...(x - 2^(degree-1)), highest coefficient left out
+      int[] generator = new int[degree];
+      generator[degree - 1] = 1;
+      int root = 1;
+      for (int i = 0; i < degree; i++)
+      {
+        for (int j = 0; j < degree; j++)
+        {
+          generator[j] = GfMultiply(generator[j], root);
+          if (j + 1 < degree)
+            generator[j] ^= generator[j + 1];
+        }
+        root = GfMultiply(root, 2);
+      }
+
+      int[] remainder = new int[degree];
+      for (int i = offset; i < offset + length; i++)
+      {
+        int factor = data[i] ^ remainder[0];
+        Array.Copy(remainder, 1, remainder, 0, degree - 1);
+        remainder[degree - 1] = 0;
+        for (int j = 0; j < degree; j++)
+          remainder[j] ^= GfMultiply(generator[j], factor);
+      }
+
+      byte[] result = new byte[degree];
+      for (int i = 0; i < degree; i++)
+        result[i] = (byte)remainder[i];
+      return result;
+    }
+
+    /// <summary>
+    /// The bits to place: data and error correction codewords, interleaved by block for QR Code.
+    /// </summary>
+    private static List<bool> GetCodewordBits(byte[] data, int version, int level)
+    {
+      var bits = new List<bool>();
+      if (IsMicro(version))
+      {
+        int dataBits = DataCapacityBits(version, level);
+        byte[] ec = ReedSolomon(data, 0, data.Length, MicroEcCodewords[version - 41][version == 41 ? 0 : level - 1]);
+        for (int i = 0; i < dataBits; i++)
+          bits.Add((data[i / 8] & (0x80 >> (i % 8))) != 0);
+        foreach (byte b in ec)
+          AppendBits(bits, b, 8);
+        return bits;
+      }
+
+      int blocks = EcBlocks[level - 1][version];
+      int ecLength = EcCodewordsPerBlock[level - 1][version];
+      int total = TotalCodewords(version);
+      int shortBlocks = blocks - total % blocks;
+      int shortDataLength = total / blocks - ecLength;
+
+      var blockData = new List<byte[]>();
+      var blockEc = new List<byte[]>();
+      for (int i = 0, offset = 0; i < blocks; i++)
+      {
+        int length = shortDataLength + (i < shortBlocks ? 0 : 1);
+        byte[] block = new byte[length];
+        Array.Copy(data, offset, block, 0, length);
+        blockData.Add(block);
+        blockEc.Add(ReedSolomon(data, offset, length, ecLength));
+        offset += length;
+      }
+      for (int i = 0; i <= shortDataLength; i++)
+        for (int j = 0; j < blocks; j++)
+          if (i < blockData[j].Length)
+            AppendBits(bits, blockData[j][i], 8);
+      for (int i = 0; i < ecLength; i++)
+        for (int j = 0; j < blocks; j++)
+          AppendBits(bits, blockEc[j][i], 8);
+      return bits;
+    }
+
+    #endregion
+
+    #region matrix
+
+    private void SetFunction(int x, int y, bool dark)
+    {
+      _modules[y, x] = dark;
+      _isFunction[y, x] = true;
+    }
+
+    private void BuildMatrix(int version, int level, List<bool> bits)
+    {
+      bool micro = IsMicro(version);
+      _size = micro ? 2 * (version - 40) + 9 : 4 * version + 17;
+      _modules = new bool[_size, _size];
+      _isFunction = new bool[_size, _size];
+
+      DrawFunctionPatterns(version, micro);
+      DrawCodewords(GetCodewordBits(GetDataCodewords(bits, version, level), version, level), micro);
+
+      // the mask with the best score: lowest penalty for QR Code, highest edge score for Micro QR
+      int best = -1;
+      int bestScore = 0;
+      for (int mask = 0; mask < (micro ? 4 : 8); mask++)
+      {
+        ApplyMask(micro ? new[] { 1, 4, 6, 7 }[mask] : mask);
+        DrawFormatBits(version, level, mask);
+        int score = micro ? MicroScore() : -Penalty();
+        if (best < 0 || score > bestScore)
+        {
+          best = mask;
+          bestScore = score;
+        }
+        ApplyMask(micro ? new[] { 1, 4, 6, 7 }[mask] : mask);
+      }
+      ApplyMask(micro ? new[] { 1, 4, 6, 7 }[best] : best);
+      DrawFormatBits(version, level, best);
+    }
+
+    private void DrawFunctionPatterns(int version, bool micro)
+    {
+      int timing = micro ? 0 : 6;
+      for (int i = 0; i < _size; i++)
+      {
+        SetFunction(timing, i, i % 2 == 0);
+        SetFunction(i, timing, i % 2 == 0);
+      }
+      DrawFinder(3, 3);
+      DrawFormatBits(version, 1, 0);   // reserves the format areas
+      if (micro)
+        return;
+
+      DrawFinder(_size - 4, 3);
+      DrawFinder(3, _size - 4);
+      if (version >= 2)
+      {
+        int count = version / 7 + 2;
+        int step = version == 32 ? 26 : (version * 4 + count * 2 + 1) / (count * 2 - 2) * 2;
+        int[] positions = new int[count];
+        positions[0] = 6;
+        for (int i = count - 1, pos = _size - 7; i >= 1; i--, pos -= step)
+          positions[i] = pos;
+        for (int i = 0; i < count; i++)
+          for (int j = 0; j < count; j++)
+            if (!(i == 0 && j == 0 || i == 0 && j == count - 1 || i == count - 1 && j == 0))
+              for (int dy = -2; dy <= 2; dy++)
+                for (int dx = -2; dx <= 2; dx++)
+                  SetFunction(positions[i] + dx, positions[j] + dy, Math.Max(Math.Abs(dx), Math.Abs(dy)) != 1);
+      }
+      if (version >= 7)
+      {
+        int remainder = version;
+        for (int i = 0; i < 12; i++)
+          remainder = (remainder << 1) ^ ((remainder >> 11) * 0x1F25);
+        int versionBits = version << 12 | remainder;
+        for (int i = 0; i < 18; i++)
+        {
+          bool dark = ((versionBits >> i) & 1) != 0;
+          SetFunction(_size - 11 + i % 3, i / 3, dark);
+          SetFunction(i / 3, _size - 11 + i % 3, dark);
+        }
+      }
+    }
+
+    private void DrawFinder(int x, int y)
+    {
+      for (int dy = -4; dy <= 4; dy++)
+        for (int dx = -4; dx <= 4; dx++)
+        {
+          int distance = Math.Max(Math.Abs(dx), Math.Abs(dy));
+          if (x + dx >= 0 && x + dx < _size && y + dy >= 0 && y + dy < _size)
+            SetFunction(x + dx, y + dy, distance != 2 && distance != 4);
+        }
+    }
+
+    private void DrawFormatBits(int version, int level, int mask)
+    {
+      bool micro = IsMicro(version);
+      int data = micro
+        ? (version == 41 ? 0 : 2 * (version - 40) - 3 + level - 1) << 2 | mask
+        : FormatLevelBits[level - 1] << 3 | mask;
+      int remainder = data;
+      for (int i = 0; i < 10; i++)
+        remainder = (remainder << 1) ^ ((remainder >> 9) * 0x537);
+      int bits = (data << 10 | remainder) ^ (micro ? 0x4445 : 0x5412);
+
+      if (micro)
+      {
+        for (int i = 1; i <= 8; i++)
+          SetFunction(i, 8, Bit(bits, 15 - i));
+        for (int i = 1; i <= 7; i++)
+          SetFunction(8, i, Bit(bits, i - 1));
+        return;
+      }
+      for (int i = 0; i <= 5; i++)
+        SetFunction(8, i, Bit(bits, i));
+      SetFunction(8, 7, Bit(bits, 6));
+      SetFunction(8, 8, Bit(bits, 7));
+      SetFunction(7, 8, Bit(bits, 8));
+      for (int i = 9; i < 15; i++)
+        SetFunction(14 - i, 8, Bit(bits, i));
+      for (int i = 0; i < 8; i++)
+        SetFunction(_size - 1 - i, 8, Bit(bits, i));
+      for (int i = 8; i < 15; i++)
+        SetFunction(8, _size - 15 + i, Bit(bits, i));
+      SetFunction(8, _size - 8, true);   // the dark module
+    }
+
+    private static bool Bit(int value, int index)
+    {
+      return ((value >> index) & 1) != 0;
+    }
+
+    /// <summary>
+    /// Places the bits in two-module columns from the bottom right, upwards and downwards in turn.
+    /// </summary>
+    private void DrawCodewords(List<bool> bits, bool micro)
+    {
+      int i = 0;
+      bool upward = true;
+      for (int right = _size - 1; right >= 1; right -= 2, upward = !upward)
+      {
+        if (!micro && right == 6)
+          right = 5;
+        for (int vert = 0; vert < _size; vert++)
+          for (int j = 0; j < 2; j++)
+          {
+            int x = right - j;
+            int y = upward ? _size - 1 - vert : vert;
+            if (!_isFunction[y, x])
+            {
+              _modules[y, x] = i < bits.Count && bits[i];
+              i++;
+            }
+          }
+      }
+    }
+
+    private void ApplyMask(int mask)
+    {
+      for (int y = 0; y < _size; y++)
+        for (int x = 0; x < _size; x++)
+        {
+          bool invert;
+          switch (mask)
+          {
+            case 0: invert = (x + y) % 2 == 0; break;
+            case 1: invert = y % 2 == 0; break;
+            case 2: invert = x % 3 == 0; break;
+            case 3: invert = (x + y) % 3 == 0; break;
+            case 4: invert = (x / 3 + y / 2) % 2 == 0; break;
+            case 5: invert = x * y % 2 + x * y % 3 == 0; break;
+            case 6: invert = (x * y % 2 + x * y % 3) % 2 == 0; break;
+            default: invert = ((x + y) % 2 + x * y % 3) % 2 == 0; break;
+          }
+          if (invert && !_isFunction[y, x])
+            _modules[y, x] = !_modules[y, x];
+        }
+    }
+
+    private int MicroScore()
+    {
+      int right = 0, bottom = 0;
+      for (int i = 1; i < _size; i++)
+      {
+        if (_modules[i, _size - 1]) right++;
+        if (_modules[_size - 1, i]) bottom++;
+      }
+      return right <= bottom ? right * 16 + bottom : bottom * 16 + right;
+    }
+
+    private bool Module(int x, int y, bool columns)
+    {
+      if (x < 0 || x >= _size)
+        return false;
+      return columns ? _modules[x, y] : _modules[y, x];
+    }
+
+    /// <summary>
+    /// The penalty of ISO/IEC 18004 for a masked symbol: runs, blocks, finder-like patterns and dark proportion.
+    /// </summary>
+    private int Penalty()
+    {
+      int penalty = 0;
+      int dark = 0;
+      bool[] finderLike = { true, false, true, true, true, false, true };
+      for (int pass = 0; pass < 2; pass++)
+      {
+        bool columns = pass == 1;
+        for (int y = 0; y < _size; y++)
+        {
+          int run = 1;
+          for (int x = 1; x <= _size; x++)
+          {
+            if (x < _size && Module(x, y, columns) == Module(x - 1, y, columns))
+              run++;
+            else
+            {
+              if (run >= 5)
+                penalty += run - 2;
+              run = 1;
+            }
+          }
+          for (int x = 0; x + 7 <= _size; x++)
+          {
+            bool match = true;
+            for (int k = 0; k < 7 && match; k++)
+              match = Module(x + k, y, columns) == finderLike[k];
+            if (!match)
+              continue;
+            bool lightBefore = true, lightAfter = true;
+            for (int k = 1; k <= 4; k++)
+            {
+              lightBefore &= !Module(x - k, y, columns);
+              lightAfter &= !Module(x + 6 + k, y, columns);
+            }
+            if (lightBefore || lightAfter)
+              penalty += 40;
+          }
+        }
+      }
+      for (int y = 0; y < _size; y++)
+        for (int x = 0; x < _size; x++)
+        {
+          if (_modules[y, x])
+            dark++;
+          if (x + 1 < _size && y + 1 < _size && _modules[y, x] == _modules[y, x + 1]
+              && _modules[y, x] == _modules[y + 1, x] && _modules[y, x] == _modules[y + 1, x + 1])
+            penalty += 3;
+        }
+      int total = _size * _size;
+      penalty += Math.Abs(dark * 20 - total * 10) / total * 10;
+      return penalty;
+    }
+
+    #endregion
+
+    /// <summary>
+    /// The symbol with quiet zone and border as font characters: 2 x 2 modules each, value 8 top left, 4 top right,
+    /// 2 bottom left, 1 bottom right, character 32 + value; rows joined by LineTerminator.
+    /// </summary>
+    private string EncodeIntoFontFourBit()
+    {
+      int margin = QuietZoneWidth + BorderWidth;
+      int width = _size + 2 * margin;
+
+      bool Dark(int x, int y)
+      {
+        if (x >= width || y >= width)
+          return false;
+        if (x < BorderWidth || y < BorderWidth || x >= width - BorderWidth || y >= width - BorderWidth)
+          return true;
+        if (x < margin || y < margin || x >= width - margin || y >= width - margin)
+          return false;
+        return _modules[y - margin, x - margin];
+      }
+
+      var sb = new StringBuilder();
+      for (int y = 0; y < width; y += 2)
+      {
+        if (y > 0)
+          sb.Append(LineTerminator);
+        for (int x = 0; x < width; x += 2)
+        {
+          int value = (Dark(x, y) ? 8 : 0) + (Dark(x + 1, y) ? 4 : 0) + (Dark(x, y + 1) ? 2 : 0) + (Dark(x + 1, y + 1) ? 1 : 0);
+          sb.Append((char)(32 + value));
+        }
+      }
+      return sb.ToString();
+    }
+  }
+}
