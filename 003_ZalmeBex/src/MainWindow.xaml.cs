@@ -124,9 +124,10 @@ namespace ZalmeBex {
                 return;
             }
 
-            // Empty input clears the barcode but leaves txtGS1Text as it was.
+            // Empty input clears the barcode and the GS1 text.
             if (txtDataToEncode.Text.Length == 0) {
                 SetBarcodeTextBox("");
+                txtGS1Text.Text = "";
                 return;
             }
 
@@ -207,12 +208,13 @@ namespace ZalmeBex {
             txtBarcode.FontSize = spnFontPointSize.Value;
             SetBarcodeTextBox(barcode);
 
-            // txtGS1Text is written only for GS1 QR, so for plain QR it keeps its previous
-            // content.
+            // txtGS1Text shows the GS1 text of GS1 QR, and nothing for plain QR.
             if (barcodeTypeComboIndex == 1) {
                 int gs1TextFormatComboIndex = cboGs1TextFormat.SelectedIndex;
                 bool multiLine = cbMultiLine.IsChecked == true;
                 txtGS1Text.Text = _encoder.FormatGs1Text(inputData, gs1TextFormatComboIndex, multiLine);
+            } else {
+                txtGS1Text.Text = "";
             }
         }
 
