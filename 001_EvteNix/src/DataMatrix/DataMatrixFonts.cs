@@ -18,13 +18,13 @@ namespace EvteNix.DataMatrix
             if (symbolSize >= 1)
             {
                 if (symbolSize > 30)
-                    _dataMatrix.MinimumSize = DataMatrixSize.Size29;
+                    _dataMatrix.MinimumSize = DataMatrixSize.Size16x48;
                 else
                     _dataMatrix.MinimumSize = (DataMatrixSize)(symbolSize - 1);
             }
             else
             {
-                _dataMatrix.MinimumSize = DataMatrixSize.Size0;
+                _dataMatrix.MinimumSize = DataMatrixSize.Size10x10;
             }
 
 

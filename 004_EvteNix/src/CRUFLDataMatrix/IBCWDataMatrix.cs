@@ -48,7 +48,7 @@ namespace CRUFLDataMatrix
         // Add HRI to GS1 string
         [DispId(5)]
         string DataMatrixFormatGs1Text(string strBarcode,
-            int textFormat = (int)Gs1AiTextFormat.Format1, bool multiLine = false);
+            int textFormat = (int)Gs1AiTextFormat.Parenthesis, bool multiLine = false);
 
         // Creates a UTF8 hex string from a UTF16 integer
         [DispId(6)]

@@ -129,7 +129,7 @@ namespace CRUFLDataMatrix
         }
 
         public string DataMatrixFormatGs1Text(string strBarcode,
-            int textFormat = (int)Gs1AiTextFormat.Format1,
+            int textFormat = (int)Gs1AiTextFormat.Parenthesis,
             bool multiLine = false)
         {
             if (textFormat < 0 || textFormat > 3)
