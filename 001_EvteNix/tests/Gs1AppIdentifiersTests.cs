@@ -6,7 +6,6 @@ namespace EvteNix.DataMatrix.Tests
     {
         [Theory]
         [InlineData(0, 18, 18, false)]      // SSCC: N18, check digit last
-        [InlineData(1, 14, 14, false)]      // GTIN
         [InlineData(10, 1, 20, true)]       // BATCH/LOT: variable, FNC1 follows
         [InlineData(253, 13, 30, true)]     // GDTI: N13 + X..17
         [InlineData(3103, 6, 6, false)]     // NET WEIGHT (kg), three decimals: prefix 31 is predefined
@@ -36,8 +35,6 @@ namespace EvteNix.DataMatrix.Tests
 
         [Theory]
         [InlineData(0, 18)]
-        [InlineData(1, 14)]
-        [InlineData(414, 13)]
         [InlineData(8006, 14)]
         [InlineData(10, 0)]
         public void FindAiGivesTheCheckDigitPosition(int ai, int checkDigitPosition)

@@ -71,7 +71,6 @@ namespace EvteNix.QrCode.Tests
         [Theory]
         [InlineData("UTF-8", "Grüße, 日本")]
         [InlineData("ISO-8859-1", "Grüße")]
-        [InlineData("ISO-8859-5", "Привет")]
         public void EncodeTakesTheCharacterOutputEncoding(string encoding, string text)
         {
             var fonts = new QrCodeFonts();

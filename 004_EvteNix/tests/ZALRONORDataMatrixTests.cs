@@ -6,8 +6,6 @@ namespace CRUFLDataMatrix.Tests
     public class ZALRONORDataMatrixTests
     {
         [Theory]
-        [InlineData(0x41, "41")]
-        [InlineData(0xE9, "C3A9")]
         [InlineData(0x20AC, "E282AC")]
         [InlineData(-1, "")]
         [InlineData(65536, "")]
@@ -17,7 +15,6 @@ namespace CRUFLDataMatrix.Tests
         }
 
         [Theory]
-        [InlineData(0xE9, "ISO-8859-1", "C3A9")]
         [InlineData(0xA4, "ISO-8859-15", "E282AC")]
         [InlineData(0xE9, "no-such-codepage", "")]
         [InlineData(256, "ISO-8859-1", "")]

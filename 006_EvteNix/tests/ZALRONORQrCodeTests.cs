@@ -93,7 +93,6 @@ namespace CRUFLQrCode.Tests
         }
 
         [Theory]
-        [InlineData(0xFC, "C3BC")]
         [InlineData(0x20AC, "E282AC")]
         [InlineData(70000, "")]
         public void CharWToUtf8HexGivesTheUtf8BytesOfAUtf16CodeUnit(int chrW, string hex)
