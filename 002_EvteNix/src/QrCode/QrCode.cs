@@ -36,6 +36,9 @@ namespace EvteNix.QrCode
     private static readonly int[][] MicroDataBits = { new[] { 20 }, new[] { 40, 32 }, new[] { 84, 68 }, new[] { 128, 112, 80 } };
     private static readonly int[][] MicroEcCodewords = { new[] { 2 }, new[] { 5, 6 }, new[] { 6, 8 }, new[] { 8, 10, 14 } };
 
+    // The QR Code masks that Micro QR masks 0 to 3 are.
+    private static readonly int[] MicroMasks = { 1, 4, 6, 7 };
+
     // The format information's level bits for L, M, Q, H.
     private static readonly int[] FormatLevelBits = { 1, 0, 3, 2 };
 
@@ -546,7 +549,7 @@ namespace EvteNix.QrCode
       int bestScore = 0;
       for (int mask = 0; mask < (micro ? 4 : 8); mask++)
       {
-        ApplyMask(micro ? new[] { 1, 4, 6, 7 }[mask] : mask);
+        ApplyMask(micro ? MicroMasks[mask] : mask);
         DrawFormatBits(version, level, mask);
         int score = micro ? MicroScore() : -Penalty();
         if (best < 0 || score > bestScore)
@@ -554,9 +557,9 @@ namespace EvteNix.QrCode
           best = mask;
           bestScore = score;
         }
-        ApplyMask(micro ? new[] { 1, 4, 6, 7 }[mask] : mask);
+        ApplyMask(micro ? MicroMasks[mask] : mask);
       }
-      ApplyMask(micro ? new[] { 1, 4, 6, 7 }[best] : best);
+      ApplyMask(micro ? MicroMasks[best] : best);
       DrawFormatBits(version, level, best);
     }
 
