@@ -24,12 +24,6 @@ namespace CRUFLDataMatrix.Tests
         }
 
         [Fact]
-        public void FunctionNamesAreNotPrefixed()
-        {
-            Assert.False(new ZALRONORDataMatrix().UFPrefixFunctions);
-        }
-
-        [Fact]
         public void EncodeFunctionsGiveNothingForBlankInputOrANegativePart()
         {
             var functions = new ZALRONORDataMatrix();

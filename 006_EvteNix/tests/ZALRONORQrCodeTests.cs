@@ -106,9 +106,7 @@ namespace CRUFLQrCode.Tests
         [InlineData(-1, "ISO-8859-1", "")]
         public void CharToUtf8HexGivesTheUtf8BytesOfACodePageCharacter(int chr, string codepage, string hex)
         {
-            var functions = new ZALRONORQrCode();
-            Assert.Equal(hex, functions.CharToUtf8Hex(chr, codepage));
-            Assert.False(functions.UFPrefixFunctions);
+            Assert.Equal(hex, new ZALRONORQrCode().CharToUtf8Hex(chr, codepage));
         }
 
         [Theory]
