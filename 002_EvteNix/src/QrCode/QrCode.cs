@@ -32,6 +32,29 @@ namespace EvteNix.QrCode
       new[] { 0, 1, 1, 2, 4, 4, 4, 5, 6, 8, 8, 11, 11, 16, 16, 18, 16, 19, 21, 25, 25, 25, 34, 30, 32, 35, 37, 40, 42, 45, 48, 51, 54, 57, 60, 63, 66, 70, 74, 77, 81 },
     };
 
+    // Codewords of each version, data and error correction (index 0 unused).
+    private static readonly int[] TotalCodewords =
+    {
+      0, 26, 44, 70, 100, 134, 172, 196, 242, 292, 346, 404, 466, 532, 581, 655, 733, 815, 901, 991, 1085,
+      1156, 1258, 1364, 1474, 1588, 1706, 1828, 1921, 2051, 2185, 2323, 2465, 2611, 2761, 2876, 3034, 3196, 3362, 3532, 3706
+    };
+
+    // Rows and columns of the alignment pattern centres (ISO/IEC 18004, Annex E).
+    private static readonly int[][] AlignmentCentres =
+    {
+      new int[0], new int[0], new[] { 6, 18 }, new[] { 6, 22 }, new[] { 6, 26 }, new[] { 6, 30 }, new[] { 6, 34 },
+      new[] { 6, 22, 38 }, new[] { 6, 24, 42 }, new[] { 6, 26, 46 }, new[] { 6, 28, 50 }, new[] { 6, 30, 54 },
+      new[] { 6, 32, 58 }, new[] { 6, 34, 62 }, new[] { 6, 26, 46, 66 }, new[] { 6, 26, 48, 70 }, new[] { 6, 26, 50, 74 },
+      new[] { 6, 30, 54, 78 }, new[] { 6, 30, 56, 82 }, new[] { 6, 30, 58, 86 }, new[] { 6, 34, 62, 90 },
+      new[] { 6, 28, 50, 72, 94 }, new[] { 6, 26, 50, 74, 98 }, new[] { 6, 30, 54, 78, 102 }, new[] { 6, 28, 54, 80, 106 },
+      new[] { 6, 32, 58, 84, 110 }, new[] { 6, 30, 58, 86, 114 }, new[] { 6, 34, 62, 90, 118 },
+      new[] { 6, 26, 50, 74, 98, 122 }, new[] { 6, 30, 54, 78, 102, 126 }, new[] { 6, 26, 52, 78, 104, 130 },
+      new[] { 6, 30, 56, 82, 108, 134 }, new[] { 6, 34, 60, 86, 112, 138 }, new[] { 6, 30, 58, 86, 114, 142 },
+      new[] { 6, 34, 62, 90, 118, 146 }, new[] { 6, 30, 54, 78, 102, 126, 150 }, new[] { 6, 24, 50, 76, 102, 128, 154 },
+      new[] { 6, 28, 54, 80, 106, 132, 158 }, new[] { 6, 32, 58, 84, 110, 136, 162 }, new[] { 6, 26, 54, 82, 110, 138, 166 },
+      new[] { 6, 30, 58, 86, 114, 142, 170 }
+    };
+
     // Micro QR M1 to M4: data bits and error correction codewords by level (L, M, Q); M1 has error detection only.
     private static readonly int[][] MicroDataBits = { new[] { 20 }, new[] { 40, 32 }, new[] { 84, 68 }, new[] { 128, 112, 80 } };
     private static readonly int[][] MicroEcCodewords = { new[] { 2 }, new[] { 5, 6 }, new[] { 6, 8 }, new[] { 8, 10, 14 } };
@@ -41,6 +64,20 @@ namespace EvteNix.QrCode
 
     // The format information's level bits for L, M, Q, H.
     private static readonly int[] FormatLevelBits = { 1, 0, 3, 2 };
+
+    // GF(256) with the field polynomial 0x11D: Antilog[i] is 2^i.
+    private static readonly int[] Antilog = new int[255];
+    private static readonly int[] Log = new int[256];
+
+    static QrCode()
+    {
+      for (int i = 0, power = 1; i < 255; i++)
+      {
+        Antilog[i] = power;
+        Log[power] = i;
+        power = power < 128 ? power << 1 : power << 1 ^ 0x11D;
+      }
+    }
 
     private bool[,] _modules;
     private bool[,] _isFunction;
@@ -271,20 +308,7 @@ namespace EvteNix.QrCode
     {
       if (IsMicro(version))
         return MicroDataBits[version - 41][version == 41 ? 0 : level - 1];
-      return (TotalCodewords(version) - EcCodewordsPerBlock[level - 1][version] * EcBlocks[level - 1][version]) * 8;
-    }
-
-    private static int TotalCodewords(int version)
-    {
-      int modules = (16 * version + 128) * version + 64;
-      if (version >= 2)
-      {
-        int alignments = version / 7 + 2;
-        modules -= (25 * alignments - 10) * alignments - 55;
-        if (version >= 7)
-          modules -= 36;
-      }
-      return modules / 8;
+      return (TotalCodewords[version] - EcCodewordsPerBlock[level - 1][version] * EcBlocks[level - 1][version]) * 8;
     }
 
     private static void AppendBits(List<bool> bits, int value, int count)
@@ -355,57 +379,51 @@ namespace EvteNix.QrCode
     }
 
     /// <summary>
-    /// The mode of each character, by the shortest path through the modes, costs counted in sixths of a bit.
+    /// The mode of each character for the shortest bit stream, counted over states of a mode and a group's place.
     /// </summary>
     private static int[] ChooseModes(List<int> data, int version, bool fnc1)
     {
-      const int Unreachable = int.MaxValue / 2;
-      int[] charCost = { 20, 33, 48 };
-      int[] headCost = new int[3];
-      for (int m = 0; m < 3; m++)
-        headCost[m] = (ModeIndicatorBits(version) + CountBits(version, m)) * 6;
-
+      int[][] groupBits = { new[] { 4, 3, 3 }, new[] { 6, 5 }, new[] { 8 } };   // 3 digits take 10 bits, 2 alphanumerics 11
+      const int Start = 9, Unreachable = int.MaxValue / 2;   // the states: mode * 3 + place, and Start
       int n = data.Count;
-      int[,] from = new int[n, 3];
-      int[] cost = new int[3];
-      for (int m = 0; m < 3; m++)
-        cost[m] = HasMode(version, m) ? headCost[m] : Unreachable;
-
+      int[,] previous = new int[n, Start];
+      int[] bits = new int[Start + 1];
       for (int i = 0; i < n; i++)
       {
-        int[] next = new int[3];
-        for (int m = 0; m < 3; m++)
-        {
-          next[m] = Unreachable;
-          if (!HasMode(version, m) || !CanEncode(m, data[i], fnc1))
-            continue;
-          next[m] = cost[m] + charCost[m];
-          from[i, m] = m;
-          for (int k = 0; k < 3; k++)
+        int[] next = new int[Start + 1];
+        for (int state = 0; state <= Start; state++)
+          next[state] = Unreachable;
+        for (int mode = 0; mode < 3; mode++)
+          for (int state = i == 0 ? Start : 0; state <= Start && HasMode(version, mode) && CanEncode(mode, data[i], fnc1); state++)
           {
-            int switched = (cost[k] + 5) / 6 * 6 + headCost[m] + charCost[m];
-            if (k != m && cost[k] < Unreachable && switched < next[m])
+            if (bits[state] >= Unreachable)
+              continue;
+            // the character goes on with its mode's segment, or begins one
+            bool goesOn = state / 3 == mode;
+            int place = goesOn ? state % 3 : 0;
+            int following = mode * 3 + (place + 1) % groupBits[mode].Length;
+            int cost = bits[state] + groupBits[mode][place] + (goesOn ? 0 : ModeIndicatorBits(version) + CountBits(version, mode));
+            if (cost < next[following] || goesOn && cost == next[following])
             {
-              next[m] = switched;
-              from[i, m] = k;
+              next[following] = cost;
+              previous[i, following] = state;
             }
           }
-        }
-        cost = next;
+        bits = next;
       }
 
-      int mode = 0;
-      for (int m = 1; m < 3; m++)
-        if (cost[m] < cost[mode])
-          mode = m;
-      if (cost[mode] >= Unreachable)
+      int best = 0;
+      for (int state = 1; state < Start; state++)
+        if (bits[state] < bits[best])
+          best = state;
+      if (bits[best] >= Unreachable)
         return null;
 
       int[] modes = new int[n];
       for (int i = n - 1; i >= 0; i--)
       {
-        modes[i] = mode;
-        mode = from[i, mode];
+        modes[i] = best / 3;
+        best = previous[i, best];
       }
       return modes;
     }
@@ -433,50 +451,33 @@ namespace EvteNix.QrCode
       return codewords;
     }
 
-    private static int GfMultiply(int x, int y)
+    private static int GfProduct(int x, int y)
     {
-      int z = 0;
-      for (int i = 7; i >= 0; i--)
-      {
-        z = (z << 1) ^ ((z >> 7) * 0x11D);
-        z ^= ((y >> i) & 1) * x;
-      }
-      return z;
+      return x == 0 || y == 0 ? 0 : Antilog[(Log[x] + Log[y]) % 255];
     }
 
     /// <summary>
-    /// Reed-Solomon error correction codewords over GF(256) with the polynomial 0x11D.
+    /// Reed-Solomon error correction codewords: the remainder of data * x^degree by (x - 2^0)...(x - 2^(degree-1)).
     /// </summary>
     private static byte[] ReedSolomon(byte[] data, int offset, int length, int degree)
     {
-      // generator polynomial (x - 2^0)(x - 2^1)...(x - 2^(degree-1)), highest coefficient left out
-      int[] generator = new int[degree];
-      generator[degree - 1] = 1;
-      int root = 1;
-      for (int i = 0; i < degree; i++)
-      {
-        for (int j = 0; j < degree; j++)
-        {
-          generator[j] = GfMultiply(generator[j], root);
-          if (j + 1 < degree)
-            generator[j] ^= generator[j + 1];
-        }
-        root = GfMultiply(root, 2);
-      }
+      // the generator's coefficients, of x^degree first
+      int[] generator = new int[degree + 1];
+      generator[0] = 1;
+      for (int root = 0; root < degree; root++)
+        for (int j = root + 1; j > 0; j--)
+          generator[j] ^= GfProduct(generator[j - 1], Antilog[root]);
 
-      int[] remainder = new int[degree];
-      for (int i = offset; i < offset + length; i++)
-      {
-        int factor = data[i] ^ remainder[0];
-        Array.Copy(remainder, 1, remainder, 0, degree - 1);
-        remainder[degree - 1] = 0;
-        for (int j = 0; j < degree; j++)
-          remainder[j] ^= GfMultiply(generator[j], factor);
-      }
+      // long division, a codeword at a time
+      byte[] dividend = new byte[length + degree];
+      Array.Copy(data, offset, dividend, 0, length);
+      for (int i = 0; i < length; i++)
+        if (dividend[i] != 0)
+          for (int j = 1; j <= degree; j++)
+            dividend[i + j] ^= (byte)GfProduct(generator[j], dividend[i]);
 
       byte[] result = new byte[degree];
-      for (int i = 0; i < degree; i++)
-        result[i] = (byte)remainder[i];
+      Array.Copy(dividend, length, result, 0, degree);
       return result;
     }
 
@@ -499,9 +500,8 @@ namespace EvteNix.QrCode
 
       int blocks = EcBlocks[level - 1][version];
       int ecLength = EcCodewordsPerBlock[level - 1][version];
-      int total = TotalCodewords(version);
-      int shortBlocks = blocks - total % blocks;
-      int shortDataLength = total / blocks - ecLength;
+      int shortDataLength = data.Length / blocks;
+      int shortBlocks = blocks - data.Length % blocks;
 
       var blockData = new List<byte[]>();
       var blockEc = new List<byte[]>();
@@ -565,58 +565,60 @@ namespace EvteNix.QrCode
 
     private void DrawFunctionPatterns(int version, bool micro)
     {
+      DrawFinder(0, 0);
+      if (!micro)
+      {
+        DrawFinder(_size - 7, 0);
+        DrawFinder(0, _size - 7);
+        foreach (int row in AlignmentCentres[version])
+          foreach (int column in AlignmentCentres[version])
+            if (!_isFunction[row, column])   // none on the finder patterns
+              for (int y = -2; y <= 2; y++)
+                for (int x = -2; x <= 2; x++)
+                  SetFunction(column + x, row + y, Math.Abs(x) == 2 || Math.Abs(y) == 2 || x == 0 && y == 0);
+      }
+
+      // timing patterns between the separators
       int timing = micro ? 0 : 6;
-      for (int i = 0; i < _size; i++)
+      for (int i = 8; i < (micro ? _size : _size - 8); i++)
       {
         SetFunction(timing, i, i % 2 == 0);
         SetFunction(i, timing, i % 2 == 0);
       }
-      DrawFinder(3, 3);
       DrawFormatBits(version, 1, 0);   // reserves the format areas
-      if (micro)
-        return;
 
-      DrawFinder(_size - 4, 3);
-      DrawFinder(3, _size - 4);
-      if (version >= 2)
+      if (version >= 7 && !micro)
       {
-        int count = version / 7 + 2;
-        int step = version == 32 ? 26 : (version * 4 + count * 2 + 1) / (count * 2 - 2) * 2;
-        int[] positions = new int[count];
-        positions[0] = 6;
-        for (int i = count - 1, pos = _size - 7; i >= 1; i--, pos -= step)
-          positions[i] = pos;
-        for (int i = 0; i < count; i++)
-          for (int j = 0; j < count; j++)
-            if (!(i == 0 && j == 0 || i == 0 && j == count - 1 || i == count - 1 && j == 0))
-              for (int dy = -2; dy <= 2; dy++)
-                for (int dx = -2; dx <= 2; dx++)
-                  SetFunction(positions[i] + dx, positions[j] + dy, Math.Max(Math.Abs(dx), Math.Abs(dy)) != 1);
-      }
-      if (version >= 7)
-      {
-        int remainder = version;
-        for (int i = 0; i < 12; i++)
-          remainder = (remainder << 1) ^ ((remainder >> 11) * 0x1F25);
-        int versionBits = version << 12 | remainder;
-        for (int i = 0; i < 18; i++)
-        {
-          bool dark = ((versionBits >> i) & 1) != 0;
-          SetFunction(_size - 11 + i % 3, i / 3, dark);
-          SetFunction(i / 3, _size - 11 + i % 3, dark);
-        }
+        // bit 0 first, three a row, left of the top right finder; mirrored above the bottom left one
+        int versionBits = BchCode(version, 6, 0x1F25, 12);
+        int bit = 0;
+        for (int row = 0; row < 6; row++)
+          for (int column = _size - 11; column < _size - 8; column++, bit++)
+          {
+            SetFunction(column, row, Bit(versionBits, bit));
+            SetFunction(row, column, Bit(versionBits, bit));
+          }
       }
     }
 
-    private void DrawFinder(int x, int y)
+    // A finder pattern from (left, top): a dark 7 x 7 ring round a dark 3 x 3 square, in its light separator.
+    private void DrawFinder(int left, int top)
     {
-      for (int dy = -4; dy <= 4; dy++)
-        for (int dx = -4; dx <= 4; dx++)
-        {
-          int distance = Math.Max(Math.Abs(dx), Math.Abs(dy));
-          if (x + dx >= 0 && x + dx < _size && y + dy >= 0 && y + dy < _size)
-            SetFunction(x + dx, y + dy, distance != 2 && distance != 4);
-        }
+      for (int row = -1; row <= 7; row++)
+        for (int column = -1; column <= 7; column++)
+          if (left + column >= 0 && left + column < _size && top + row >= 0 && top + row < _size)
+            SetFunction(left + column, top + row, row >= 0 && row <= 6 && column >= 0 && column <= 6
+              && (row % 6 == 0 || column % 6 == 0 || row >= 2 && row <= 4 && column >= 2 && column <= 4));
+    }
+
+    // The data bits and their remainder by the generator polynomial.
+    private static int BchCode(int data, int dataBits, int generator, int checkBits)
+    {
+      int remainder = data << checkBits;
+      for (int bit = dataBits + checkBits - 1; bit >= checkBits; bit--)
+        if (Bit(remainder, bit))
+          remainder ^= generator << (bit - checkBits);
+      return data << checkBits | remainder;
     }
 
     private void DrawFormatBits(int version, int level, int mask)
@@ -625,30 +627,25 @@ namespace EvteNix.QrCode
       int data = micro
         ? (version == 41 ? 0 : 2 * (version - 40) - 3 + level - 1) << 2 | mask
         : FormatLevelBits[level - 1] << 3 | mask;
-      int remainder = data;
-      for (int i = 0; i < 10; i++)
-        remainder = (remainder << 1) ^ ((remainder >> 9) * 0x537);
-      int bits = (data << 10 | remainder) ^ (micro ? 0x4445 : 0x5412);
+      int bits = BchCode(data, 5, 0x537, 10) ^ (micro ? 0x4445 : 0x5412);
 
+      // bit 14 first, round the top left finder: along row 8, up column 8, over the timing pattern
+      int timing = micro ? 0 : 6;
+      int bit = 14;
+      for (int x = 0; x <= 8; x++)
+        if (x != timing)
+          SetFunction(x, 8, Bit(bits, bit--));
+      for (int y = 7; y >= 0; y--)
+        if (y != timing)
+          SetFunction(8, y, Bit(bits, bit--));
       if (micro)
-      {
-        for (int i = 1; i <= 8; i++)
-          SetFunction(i, 8, Bit(bits, 15 - i));
-        for (int i = 1; i <= 7; i++)
-          SetFunction(8, i, Bit(bits, i - 1));
         return;
-      }
-      for (int i = 0; i <= 5; i++)
-        SetFunction(8, i, Bit(bits, i));
-      SetFunction(8, 7, Bit(bits, 6));
-      SetFunction(8, 8, Bit(bits, 7));
-      SetFunction(7, 8, Bit(bits, 8));
-      for (int i = 9; i < 15; i++)
-        SetFunction(14 - i, 8, Bit(bits, i));
-      for (int i = 0; i < 8; i++)
-        SetFunction(_size - 1 - i, 8, Bit(bits, i));
-      for (int i = 8; i < 15; i++)
-        SetFunction(8, _size - 15 + i, Bit(bits, i));
+
+      // the second copy: bit 14 at the foot of column 8, bit 0 at the right end of row 8
+      for (int y = _size - 1; y >= _size - 7; y--)
+        SetFunction(8, y, Bit(bits, y - _size + 15));
+      for (int x = _size - 8; x < _size; x++)
+        SetFunction(x, 8, Bit(bits, _size - 1 - x));
       SetFunction(8, _size - 8, true);   // the dark module
     }
 
@@ -658,27 +655,25 @@ namespace EvteNix.QrCode
     }
 
     /// <summary>
-    /// Places the bits in two-module columns from the bottom right, upwards and downwards in turn.
+    /// Places the bits in columns two modules wide from the right, up and down in turn, right module first, where no
+    /// function pattern is; QR Code's vertical timing column is passed over.
     /// </summary>
     private void DrawCodewords(List<bool> bits, bool micro)
     {
-      int i = 0;
-      bool upward = true;
-      for (int right = _size - 1; right >= 1; right -= 2, upward = !upward)
+      int next = 0;
+      bool upwards = true;
+      for (int right = _size - 1; right > 0; right -= 2)
       {
         if (!micro && right == 6)
-          right = 5;
-        for (int vert = 0; vert < _size; vert++)
-          for (int j = 0; j < 2; j++)
-          {
-            int x = right - j;
-            int y = upward ? _size - 1 - vert : vert;
+          right--;
+        for (int step = 0; step < _size; step++)
+        {
+          int y = upwards ? _size - 1 - step : step;
+          for (int x = right; x >= right - 1; x--)
             if (!_isFunction[y, x])
-            {
-              _modules[y, x] = i < bits.Count && bits[i];
-              i++;
-            }
-          }
+              _modules[y, x] = next < bits.Count && bits[next++];
+        }
+        upwards = !upwards;
       }
     }
 
