@@ -441,7 +441,7 @@ namespace EvteNix.DataMatrix
             {DataMatrixSize.Size104x104, new SymbolDesc(DataMatrixSize.Size104x104,	104,	104,	24,24, 816, 336, 16, 6, 96, 96)},
             {DataMatrixSize.Size120x120, new SymbolDesc(DataMatrixSize.Size120x120,	120,	120,	18,18, 1050, 408, 36, 6, 108, 108)},
             {DataMatrixSize.Size132x132, new SymbolDesc(DataMatrixSize.Size132x132,	132,	132,	20,20, 1304, 496, 36, 8, 120, 120)},
-            {DataMatrixSize.Size144x144, new SymbolDesc(DataMatrixSize.Size144x144,	144,	144,	22,22, 1558, 620, 36, 8, 132, 132)},
+            {DataMatrixSize.Size144x144, new SymbolDesc(DataMatrixSize.Size144x144,	144,	144,	22,22, 1558, 620, 36, 10, 132, 132)},
             {DataMatrixSize.Size8x18, new SymbolDesc(DataMatrixSize.Size8x18, 	8, 	18, 	6, 16, 5, 7, 1,	1, 6, 16)},
             {DataMatrixSize.Size8x32, new SymbolDesc(DataMatrixSize.Size8x32, 	8, 	32, 	6, 14, 10, 11, 2, 1, 6, 28)},
             {DataMatrixSize.Size12x26, new SymbolDesc(DataMatrixSize.Size12x26,	12,	26, 	10, 24, 16, 14, 1, 1, 10, 24)},

@@ -63,7 +63,7 @@ namespace EvteNix.DataMatrix
                 }
                 if (_currentEncoding == DataMatrixEncoding.Ascii)
                 {
-                    if (_currentPos + 2 <= length && (MyExtensions.IsDigit(data[_currentPos]) || MyExtensions.IsDigit(data[_currentPos + 1])))
+                    if (_currentPos + 2 <= length && (MyExtensions.IsDigit(data[_currentPos]) && MyExtensions.IsDigit(data[_currentPos + 1])))
                     {
                         AddEncodingWithLength(DataMatrixEncoding.Ascii, 2);
                         _currentPos += 2;

@@ -84,7 +84,7 @@ namespace EvteNix.DataMatrix
             int blocks = wwd.InterleavedBlocksCount;
             for (int b = 0; b < blocks; b++)
             {
-                int l = wwd.DataCodewords/wwd.InterleavedBlocksCount;
+                int l = (wwd.DataCodewords + blocks - 1 - b)/blocks;
                 int r = wwd.ErrorCodewords/wwd.InterleavedBlocksCount;
                 byte[] temp = new byte[l + r + 1];
                 int n = 0;
@@ -92,7 +92,7 @@ namespace EvteNix.DataMatrix
                     temp[n++] = i[p];
                 ReedSolomonEcc200(temp, l, r);
                 n = 0;
-                for (int p = wwd.DataCodewords + b; p < total; p += blocks)
+                for (int p = wwd.DataCodewords + (b + blocks - wwd.DataCodewords % blocks) % blocks; p < total; p += blocks)
                     i[p] = temp[l + n++];
             }
         }

@@ -534,7 +534,9 @@ namespace EvteNix.DataMatrix
                     else
                     {
                         CodewordsList[codewordsUsed++] = (byte)254;
-                        CodewordsList[codewordsUsed++] = (byte)(eci + 1);
+                        if (eci > 127)
+                            CodewordsList[codewordsUsed++] = (byte)235;
+                        CodewordsList[codewordsUsed++] = (byte)(eci % 128 + 1);
 
 
                     }
@@ -561,9 +563,9 @@ namespace EvteNix.DataMatrix
                 }
                 else if ((capacity == 2) && (rest == 1))
                 {
-                    CodewordsList[codewordsUsed++] = 254;
                     if (eci >= 0 && eci <= 127)
                     {
+                        CodewordsList[codewordsUsed++] = 254;
                         CodewordsList[codewordsUsed++] = (byte)(eci + 1);
                         tripletFailure = false;
                     }
@@ -808,7 +810,7 @@ namespace EvteNix.DataMatrix
                     CodewordsList[codewordsUsed++] = 254;
                     CodewordsList[codewordsUsed++] = (byte)(ecivalue + 1);
                     CodewordsList[codewordsUsed++] = (byte)(lastData + 1);
-                    tripletLossSuspect = true;
+                    tripletLossSuspect = false;
                     continue;
 
                 }
@@ -824,14 +826,6 @@ namespace EvteNix.DataMatrix
                     int tripletVal = (1600 * IntermediateBytesPtr[ptr + 0]) + (40 * IntermediateBytesPtr[ptr + 1]) + (1 * IntermediateBytesPtr[ptr + 2]) + 1;
                     CodewordsList[codewordsUsed++] = (byte)(tripletVal / 256);
                     CodewordsList[codewordsUsed++] = (byte)(tripletVal % 256);
-                    tripletLossSuspect = false;
-                    continue;
-                }
-                if ((capacity == 2) && (rest == 2))
-                {
-                    CodewordsList[codewordsUsed++] = 254;
-                    CodewordsList[codewordsUsed++] = (byte)(ecivalue + 1);
-                    CodewordsList[codewordsUsed++] = (byte)(lastData + 1);
                     tripletLossSuspect = false;
                     continue;
                 }
@@ -860,7 +854,7 @@ namespace EvteNix.DataMatrix
                 }
                 /*If there is not enough space left in the data matrix symbol, but still data to encode, switch to the smallest larger symbol that fits
                      */
-                destinedDescription = DataMatrix.FindSmallestSymbolForDataCodewords(codewordsUsed + rest, destinedDescription.IsSquare());
+                destinedDescription = DataMatrix.FindSmallestSymbolForDataCodewords(Math.Max(destinedDescription.DataCodewords + 1, codewordsUsed + rest), destinedDescription.IsSquare());
                 if (destinedDescription == null)
                 {
                     Error = new ErrorInfo { ErrorNumber = 30, ErrorDescription = "Out of symbol capacity. Encoding cannot continue." };
@@ -898,7 +892,7 @@ namespace EvteNix.DataMatrix
                 return false;
             }
 
-            if (end && ActualSymbolDescUsed.DataCodewords == startIndex + length + 2)
+            if (end && ActualSymbolDescUsed.DataCodewords == codewordsUsed + 1 + length)
             {
                 CodewordsList[codewordsUsed++] = State255Randomize(0, ++HowManyDataCodewordsUsedUp);
             }
@@ -952,7 +946,7 @@ namespace EvteNix.DataMatrix
             if (current >= 32 && current <= 63)
                 return current;
             if (current == 95)
-                return 31;
+                return null;
 
             return null;
 

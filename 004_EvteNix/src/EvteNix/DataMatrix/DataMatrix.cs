@@ -208,7 +208,7 @@ namespace EvteNix.DataMatrix
                 {DataMatrixSize.Size20,new SymbolDesc(DataMatrixSize.Size20,104, 104, 24, 24, 816, 336, 16, 6, 96, 96)},
                 {DataMatrixSize.Size21,new SymbolDesc(DataMatrixSize.Size21,120, 120, 18, 18, 1050, 408, 36, 6, 108, 108)},
                 {DataMatrixSize.Size22,new SymbolDesc(DataMatrixSize.Size22,132, 132, 20, 20, 1304, 496, 36, 8, 120, 120)},
-                {DataMatrixSize.Size23,new SymbolDesc(DataMatrixSize.Size23,144, 144, 22, 22, 1558, 620, 36, 8, 132, 132)},
+                {DataMatrixSize.Size23,new SymbolDesc(DataMatrixSize.Size23,144, 144, 22, 22, 1558, 620, 36, 10, 132, 132)},
                 {DataMatrixSize.Size24,new SymbolDesc(DataMatrixSize.Size24,8, 18, 6, 16, 5, 7, 1, 1,6, 16)},
                 {DataMatrixSize.Size25,new SymbolDesc(DataMatrixSize.Size25,8, 32, 6, 14, 10, 11, 2, 1, 6, 28)},
                 {DataMatrixSize.Size26,new SymbolDesc(DataMatrixSize.Size26,12, 26, 10, 24, 16, 14, 1, 1, 10, 24)},

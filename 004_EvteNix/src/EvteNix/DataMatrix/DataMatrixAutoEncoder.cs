@@ -86,7 +86,7 @@ namespace EvteNix.DataMatrix
                     //if the next two characters are digits, 
                     if ( _position + 2 <= inputLength
                         && ( input[ _position ].IsDigit()
-                        || input[ _position + 1 ].IsDigit() ) ) {
+                        && input[ _position + 1 ].IsDigit() ) ) {
                         AddEncodingWithLength( DataMatrixEncoding.Ascii, 2 );
                         _position += 2;
                     }

@@ -72,7 +72,7 @@ namespace EvteNix.DataMatrix
         {
             var codewordSize = symDesc.DataCodewords + symDesc.ErrorCodewords;
             var blocksCount = symDesc.InterleavedBlocksCount;
-            var dataCodeSize = symDesc.DataCodewords / symDesc.InterleavedBlocksCount;
+            var dataCodeSize = ( symDesc.DataCodewords + blocksCount - 1 ) / blocksCount;
             var errorCorrectionSize = symDesc.ErrorCodewords / symDesc.InterleavedBlocksCount;
 
             var p = new byte[ dataCodeSize + errorCorrectionSize + 1 ];
@@ -82,11 +82,10 @@ namespace EvteNix.DataMatrix
                     p[ ii++ ] = wd[ j ];
                 }
 
-                ReedSolomonEcc200( p, dataCodeSize, errorCorrectionSize );
+                ReedSolomonEcc200( p, ii, errorCorrectionSize );
 
-                ii = 0;
-                for ( var j = symDesc.DataCodewords + i; j < codewordSize; j = j + blocksCount ) {
-                    wd[ j ] = p[ dataCodeSize + ii++ ];
+                for ( var j = symDesc.DataCodewords + ( i + blocksCount - symDesc.DataCodewords % blocksCount ) % blocksCount; j < codewordSize; j = j + blocksCount ) {
+                    wd[ j ] = p[ ii++ ];
                 }
             }
         }

@@ -599,7 +599,9 @@ namespace EvteNix.DataMatrix
                     if(useX40Pad)
                     {
                         _byteArray[tempFormatID++] = (byte)254;//Just switch back to ascii
-                        _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                        if (lastChar > 127)
+                            _byteArray[tempFormatID++] = (byte)235;//Upper_shift
+                        _byteArray[tempFormatID++] = (byte)(lastChar % 128 + 1);
                     }
 
                     addUnlatchAtTheEnd = false;
@@ -637,10 +639,10 @@ namespace EvteNix.DataMatrix
                 //No checks are made for values 0-31
                 if (remainingInSymbol == 2 && remainingInText == 1)
                 {
-                    _byteArray[tempFormatID++] = (byte)254;//To ascii
                     addUnlatchAtTheEnd = false;
                     if (lastChar >= 0 && lastChar <= 127)
                     {
+                        _byteArray[tempFormatID++] = (byte)254;//To ascii
                         _byteArray[tempFormatID++] = (byte)(lastChar + 1);
                         continue;
                     }
@@ -893,7 +895,7 @@ namespace EvteNix.DataMatrix
                     _byteArray[tempFormatID++] = (byte)(secondToLastChar + 1);
                     _byteArray[tempFormatID++] = (byte)(lastChar + 1);
 
-                    addUnlatchAtTheEnd = true;//This is already Unlatch, however setting to true will force extra unlatch
+                    addUnlatchAtTheEnd = false;//This is already Unlatch
 
                     continue;
                 }
@@ -915,18 +917,6 @@ namespace EvteNix.DataMatrix
 
                     _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
                     _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
-
-                    addUnlatchAtTheEnd = false;
-
-                    continue;
-                }
-
-                if (remainingInSymbol == 2 && remainingInText == 2)
-                {
-                    //switch to ascii
-                    _byteArray[tempFormatID++] = (byte)254;
-                    _byteArray[tempFormatID++] = (byte)(secondToLastChar + 1);
-                    _byteArray[tempFormatID++] = (byte)(lastChar + 1);
 
                     addUnlatchAtTheEnd = false;
 
@@ -960,7 +950,7 @@ namespace EvteNix.DataMatrix
                 //Every other conditions
 
                 tempSymbolDesc = DataMatrix.FindSmallestSymbolForDataCodewords(
-                    tempFormatID + remainingInText, tempSymbolDesc.IsSquare()
+                    System.Math.Max(tempSymbolDesc.DataCodewords + 1, tempFormatID + remainingInText), tempSymbolDesc.IsSquare()
                 );
 
                 if (tempSymbolDesc == null)
@@ -1012,7 +1002,7 @@ namespace EvteNix.DataMatrix
             }
 
             //Exact amount of data codewords is used
-            if (atLastGroup && (startIndex + lengthOfByteText + 2 == ActualSymbolDescUsed.DataCodewords))
+            if (atLastGroup && (tempFormatID + 1 + lengthOfByteText == ActualSymbolDescUsed.DataCodewords))
             {
                 _byteArray[tempFormatID++] = State255Randomize(0, ++_formatID);
             }
@@ -1066,7 +1056,7 @@ namespace EvteNix.DataMatrix
             else if (val >= 32 && val <= 63)
                 return val;
             else if (val == 95)
-                return 31;
+                return null;
             else 
                 return null;
         }

@@ -294,7 +294,7 @@ namespace EvteNix
 
         public void Set(byte[] bytes)
         {
-            this.TheInts.Clear();
+            this.TheInts = new List<int>();
             foreach (byte num in bytes)
             {
                 this.TheInts.Add(num);
