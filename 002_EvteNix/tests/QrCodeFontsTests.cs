@@ -127,6 +127,8 @@ namespace EvteNix.QrCode.Tests
             Assert.Equal("Größe", QrSymbol.Decode(fonts.EncodeFromHex(hex, 1, 1, false, 0, 0, 0, "UTF-16", "UTF-8")).Text);
             byte[] bytes = Encoding.GetEncoding("ISO-8859-1").GetBytes("Größe");
             Assert.Equal("Größe", QrSymbol.Decode(fonts.EncodeFromBytes(bytes, 1, 1, false, 0, 0, 0, "ISO-8859-1", "UTF-8")).Text);
+            // the default output encoding keeps each character as it is
+            Assert.Equal("Größe", QrSymbol.Decode(fonts.EncodeFromBytes(bytes, 1, 1, false, 0, 0, 0, "ISO-8859-1"), "ISO-8859-1").Text);
             Assert.Throws<Exception>(() => fonts.EncodeFromHex("414"));
         }
 

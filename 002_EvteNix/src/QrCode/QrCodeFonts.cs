@@ -57,7 +57,7 @@ namespace EvteNix.QrCode
         _qrCode.Fnc1Mode = (Fnc1Mode)fnc1Mode;
       _qrCode.QuietZoneWidth = quietZoneWidth;
       _qrCode.BorderWidth = borderWidth;
-      _qrCode.CharacterOutputEncoding = characterOutputEncoding != null ? Encoding.GetEncoding(characterOutputEncoding) : null;
+      _qrCode.CharacterOutputEncoding = !String.IsNullOrEmpty(characterOutputEncoding) ? Encoding.GetEncoding(characterOutputEncoding) : null;
       _qrCode.LineTerminator = lineTerminator;
       string encodedText = _qrCode.Encode(strBarcode);
       return encodedText;
