@@ -1,4 +1,7 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace EvteNix.Pdf417.Tests
@@ -61,6 +64,32 @@ namespace EvteNix.Pdf417.Tests
                 }
                 Assert.Equal(g.Take(k).Select(c => (int)c), Patterns.pCoefficients[level]);
             }
+        }
+
+        // 0x000102030405 = 4328719365 = 5 * 900^3 + 844 * 900^2 + 88 * 900 + 165, after the latch for whole groups
+        [Fact]
+        public void ByteCompactionGivesFiveCodewordsForEachSixBytes()
+        {
+            var data = new BarcodeData(BarcodeData.Symbology.Pdf417);
+            data.Set(new byte[] { 0, 1, 2, 3, 4, 5 });
+            List<int> codewords = new Pdf417().HighLevelAuto(data);
+            Assert.Equal(new[] { 924, 0, 5, 844, 88, 165 }, codewords);
+        }
+
+        [Fact]
+        public void FontHasACharacterForEach2x2DotBlock()
+        {
+            var dots = new BitArray(32 * 2);
+            for (int value = 0; value < 16; value++)
+            {
+                dots[2 * value] = (value & 8) != 0;
+                dots[2 * value + 1] = (value & 4) != 0;
+                dots[32 + 2 * value] = (value & 2) != 0;
+                dots[32 + 2 * value + 1] = (value & 1) != 0;
+            }
+            MethodInfo encodeIntoFont = typeof(Pdf417).GetMethod("EncodeIntoFontFourBit", BindingFlags.NonPublic | BindingFlags.Instance);
+            string font = (string)encodeIntoFont.Invoke(new Pdf417(), new object[] { dots, 32, 2 });
+            Assert.Equal(16, font.Distinct().Count());
         }
     }
 }

@@ -102,8 +102,13 @@ namespace EvteNix
         {
         }
 
-        public BarcodeData(BarcodeData barcodeData)
+        public BarcodeData(BarcodeData barcodeData) : this(barcodeData._symbology)
         {
+            CharacterOutputEncoding = barcodeData.CharacterOutputEncoding;
+            ContainsEci = barcodeData.ContainsEci;
+            ContainsStructuredAppend = barcodeData.ContainsStructuredAppend;
+            ContainsMacroChar = barcodeData.ContainsMacroChar;
+            ContainsReaderProgrammingChar = barcodeData.ContainsReaderProgrammingChar;
             TheInts = new List<int>(barcodeData.TheInts);
             DisplayText = barcodeData.DisplayText;
             InputText = barcodeData.InputText;
@@ -119,7 +124,7 @@ namespace EvteNix
 
         public void Set(byte[] bytes)
         {
-            TheInts.Clear();
+            TheInts = new List<int>();
             foreach (byte aByte in bytes)
             {
                 TheInts.Add(aByte);
@@ -167,6 +172,7 @@ namespace EvteNix
         private List<int> ReplaceSpecialChars(string textToProcess)
         {
             List<int> theInts = new List<int>();
+            ContainsEci = ContainsStructuredAppend = ContainsMacroChar = ContainsReaderProgrammingChar = false;
 
             string outValSpecialCharPattern;
             switch (_symbology)

@@ -192,7 +192,7 @@ namespace EvteNix.Pdf417
                 return "";
             }
 
-            if (!AllowSpecialChars)
+            if (AllowSpecialChars)
                 inputData = inputData.Replace("|EOT|", "" + ((char)4));
 
             BarcodeData bd = new BarcodeData(BarcodeData.Symbology.PDF417)
@@ -949,7 +949,7 @@ namespace EvteNix.Pdf417
                     ulong bigmodulus = bdw % 900;
                     bdw /= 900;
                     group.Add(Convert.ToInt32(bigmodulus));
-                } while (bdw != 0);
+                } while (group.Count < 5);
 
                 group.Reverse();
                 outarray.AddRange(group);
@@ -1010,7 +1010,7 @@ namespace EvteNix.Pdf417
                         [2] = t + 1 < ydim ? tempdots[(t + 1) * xdim + s] : false,
                         [1] = t + 1 < ydim && s + 1 < xdim ? tempdots[(t + 1) * xdim + s + 1] : false,
                     };
-                    formulatxt.Append("!\"#$%&'()*"[v.Data]);
+                    formulatxt.Append("!\"#$%&'()*+,-./0"[v.Data]);
                     if (s + 2 >= xdim && t + 2 < ydim) 
                         formulatxt.Append(LineTerminator);
                 }
