@@ -87,6 +87,16 @@ namespace CRUFLQrCode.Tests
         }
 
         [Fact]
+        public void QrBillPutsTheBillingInformationOnOneLineStartingWithS1()
+        {
+            var encoder = new QrBillEncoder();
+            string[] lines = encoder.Encode(new[] { "SPC", "NewLine", "\n", "BillInfo20", "A-1", "AltPmtInfAltPmt", "Alt" }).Split('\n');
+            Assert.Equal(new[] { "//S1/20/A-1", "Alt" }, lines.Skip(lines.Length - 2));
+            lines = encoder.Encode(new[] { "SPC", "NewLine", "\n", "RmtInfAddInfStdBkgInf", "//S1/10/X", "AltPmtInfAltPmt", "Alt" }).Split('\n');
+            Assert.Equal(new[] { "//S1/10/X", "Alt" }, lines.Skip(lines.Length - 2));
+        }
+
+        [Fact]
         public void QrCodeFormatGs1TextRejectsAFormatOutside0To3()
         {
             Assert.Equal("WrongTextFormatType", new ZALRONORQrCode().QrCodeFormatGs1Text("(01)09501101530003", 4));

@@ -77,15 +77,15 @@ namespace EvteNix.QrCode.QrBill
 
             if (p.RmtInfAddInfStdBkgInf?.Length > 0)            // per Barcode standard
             {
-                sb.Append(p.RmtInfAddInfStdBkgInf + cr);
+                sb.Append(p.RmtInfAddInfStdBkgInf);
             }
             else
             {
                 // data may be grouped in any order, in my path groups are in numeric order
                 if (!string.IsNullOrEmpty(p.BillInfo10 + p.BillInfo11 + p.BillInfo20 + p.BillInfo30 + p.BillInfo31 + p.BillInfo32 + p.BillInfo33 + p.BillInfo40))
                 {
-                    sb.Append("//");
-                    if (!string.IsNullOrEmpty(p.BillInfo10)) sb.Append($"S1/10/{p.BillInfo10}");
+                    sb.Append("//S1");
+                    if (!string.IsNullOrEmpty(p.BillInfo10)) sb.Append($"/10/{p.BillInfo10}");
                     if (!string.IsNullOrEmpty(p.BillInfo11)) sb.Append($"/11/{p.BillInfo11}");
 
                     if (!string.IsNullOrEmpty(p.BillInfo20)) sb.Append($"/20/{p.BillInfo20}");
