@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
@@ -22,11 +21,11 @@ namespace EvteNix.DataMatrix.Tests
             data.Set(Latin1.GetBytes(text));
             object[] args = { data, null, DataMatrix.AllSymbolDescriptions[dataMatrix.MinimumSize], null };
             MethodInfo encodeBarcode = typeof(DataMatrix).GetMethod("EncodeBarcode", BindingFlags.NonPublic | BindingFlags.Instance);
-            bool encoded = (bool)encodeBarcode.Invoke(dataMatrix, args);
-            rows = encoded ? ((SymbolDesc)args[3]).SymbolSizeRows : 0;
-            if (!encoded)
+            rows = 0;
+            if (!(bool)encodeBarcode.Invoke(dataMatrix, args))
                 return null;
             var dots = (BitArray)args[1];
+            rows = ((SymbolDesc)args[3]).SymbolSizeRows;
             int cols = ((SymbolDesc)args[3]).SymbolSizeCols;
             var modules = new bool[rows][];
             for (int y = 0; y < rows; y++)

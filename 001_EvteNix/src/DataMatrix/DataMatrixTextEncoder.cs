@@ -945,9 +945,6 @@ namespace EvteNix.DataMatrix
             }
             if (current >= 32 && current <= 63)
                 return current;
-            if (current == 95)
-                return null;
-
             return null;
 
 

@@ -1055,8 +1055,6 @@ namespace EvteNix.DataMatrix
                 return val - 64;
             else if (val >= 32 && val <= 63)
                 return val;
-            else if (val == 95)
-                return null;
             else 
                 return null;
         }
