@@ -1,30 +1,9 @@
-using System;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class | AttributeTargets.Assembly), ComVisible(false)]
-    public sealed class ExtensionAttribute : Attribute
-    {
-        public ExtensionAttribute()
-        {
-        }
-    }
-}
 namespace EvteNix
 {
     using System;
-    using System.CodeDom.Compiler;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using System.Diagnostics.CodeAnalysis;
-    using System.Drawing.Drawing2D;
-    using System.Drawing.Imaging;
-    using System.Drawing.Printing;
     using System.Globalization;
-    using System.Runtime.CompilerServices;
-    using System.Runtime.InteropServices;
-    using System.Runtime.Versioning;
     using System.Text;
     using System.Text.RegularExpressions;
 
