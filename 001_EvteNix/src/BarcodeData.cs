@@ -86,25 +86,25 @@ namespace EvteNix
             this.minLengthText = minLengthText;
             this.maxLengthText = maxLengthText;
             this.addDigitToAi = addDigitToAi;
-            int num = ai;
-            if (ai > 0x3e7)
+            int prefix = ai;
+            if (ai > 999)
             {
-                num = ai / 100;
+                prefix = ai / 100;
             }
             else if (ai > 99)
             {
-                num = ai / 10;
+                prefix = ai / 10;
             }
-            bool flag = false;
-            foreach (int num2 in Gs1AppIdentifiers.AisWithNumericValuesLessThan100)
+            bool hasPredefinedLength = false;
+            foreach (int predefinedLengthPrefix in Gs1AppIdentifiers.AisWithNumericValuesLessThan100)
             {
-                if (object.Equals(num2, num))
+                if (predefinedLengthPrefix == prefix)
                 {
-                    flag = true;
+                    hasPredefinedLength = true;
                     break;
                 }
             }
-            this.mustUseFnc1 = !flag;
+            this.mustUseFnc1 = !hasPredefinedLength;
             this.requiresCheckDigit = checkDigitPosition > 0;
             this.checkDigitPosition = checkDigitPosition;
         }
@@ -112,16 +112,16 @@ namespace EvteNix
 
     internal class BarcodeData
     {
-        public const int FunctionChar1 = 0x3e9;
-        public const int FunctionChar2 = 0x3ea;
-        public const int FunctionChar3 = 0x3eb;
-        public const int FunctionChar4 = 0x3ec;
-        public const int FunctionChar5 = 0x3ed;
-        public const int EciMarker = 0x7d1;
-        public const int StructuredAppendMarker = 0x7d2;
-        public const int ReaderProgrammingMarker = 0x7d3;
-        public const int Macro05Marker = 0x7d5;
-        public const int Macro06Marker = 0x7d6;
+        public const int FunctionChar1 = 1001;
+        public const int FunctionChar2 = 1002;
+        public const int FunctionChar3 = 1003;
+        public const int FunctionChar4 = 1004;
+        public const int FunctionChar5 = 1005;
+        public const int EciMarker = 2001;
+        public const int StructuredAppendMarker = 2002;
+        public const int ReaderProgrammingMarker = 2003;
+        public const int Macro05Marker = 2005;
+        public const int Macro06Marker = 2006;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool containsEci;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -274,9 +274,9 @@ namespace EvteNix
         public void Set(byte[] bytes)
         {
             this.TheInts = new List<int>();
-            foreach (byte num in bytes)
+            foreach (byte value in bytes)
             {
-                this.TheInts.Add(num);
+                this.TheInts.Add(value);
             }
             this.DisplayText = GetReadableCharsOnly(this.TheInts);
         }
@@ -296,7 +296,7 @@ namespace EvteNix
 
         public int GetAtAsDigit(int index)
         {
-            return (this.TheInts[index] - 0x30);
+            return (this.TheInts[index] - '0');
         }
 
         public int GetLength()
@@ -341,11 +341,11 @@ namespace EvteNix
                 }
                 if (match.Value.StartsWith(f.ex("", 58402), true, CultureInfo.InvariantCulture))
                 {
-                    int result = 0;
-                    if (int.TryParse(match.Value.Substring(2, 6), out result))
+                    int eci = 0;
+                    if (int.TryParse(match.Value.Substring(2, 6), out eci))
                     {
-                        list.Add(0x7d1);
-                        list.Add(result);
+                        list.Add(EciMarker);
+                        list.Add(eci);
                         this.ContainsEci = true;
                     }
                     continue;
@@ -353,39 +353,39 @@ namespace EvteNix
                 if (match.Value.StartsWith(f.ex("", 60934), true, CultureInfo.InvariantCulture))
                 {
                     this.ContainsStructuredAppend = true;
-                    list.Add(0x7d2);
-                    int num2 = 0;
-                    if (int.TryParse(match.Value.Substring(2, 2), out num2))
+                    list.Add(StructuredAppendMarker);
+                    int symbolPosition = 0;
+                    if (int.TryParse(match.Value.Substring(2, 2), out symbolPosition))
                     {
-                        list.Add(num2);
+                        list.Add(symbolPosition);
                     }
-                    int num3 = 0;
-                    if (int.TryParse(match.Value.Substring(4, 2), out num3))
+                    int symbolCount = 0;
+                    if (int.TryParse(match.Value.Substring(4, 2), out symbolCount))
                     {
-                        list.Add(num3);
+                        list.Add(symbolCount);
                     }
-                    int num4 = 0;
-                    if (int.TryParse(match.Value.Substring(6, 5), out num4))
+                    int fileId = 0;
+                    if (int.TryParse(match.Value.Substring(6, 5), out fileId))
                     {
-                        list.Add(num4);
+                        list.Add(fileId);
                     }
                     continue;
                 }
                 if (match.Value.Equals(f.ex("", 58800), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    list.Add(0x7d5);
+                    list.Add(Macro05Marker);
                     this.ContainsMacroChar = true;
                     continue;
                 }
                 if (match.Value.Equals(f.ex("", 60587), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    list.Add(0x7d6);
+                    list.Add(Macro06Marker);
                     this.ContainsMacroChar = true;
                     continue;
                 }
                 if (match.Value.Equals(f.ex("", 58397), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    list.Add(0x7d3);
+                    list.Add(ReaderProgrammingMarker);
                     this.ContainsReaderProgrammingChar = true;
                     continue;
                 }
@@ -397,11 +397,11 @@ namespace EvteNix
         private static string GetReadableCharsOnly(IEnumerable<int> b)
         {
             StringBuilder builder = new StringBuilder();
-            foreach (int num in b)
+            foreach (int value in b)
             {
-                if ((num >= 0x20) && (num <= 0x7e))
+                if ((value >= ' ') && (value <= '~'))
                 {
-                    builder.Append((char)num);
+                    builder.Append((char)value);
                 }
             }
             return builder.ToString();
@@ -418,16 +418,16 @@ namespace EvteNix
                 else
                 {
                     byte[] bytes = this.CharacterOutputEncoding.GetBytes(text[0].ToString());
-                    foreach (byte num in bytes)
+                    foreach (byte encodedByte in bytes)
                     {
-                        list.Add(num);
+                        list.Add(encodedByte);
                     }
                 }
                 return;
             }
             if (text == f.ex("", 62103) || text == f.ex("", 60946))
             {
-                list.Add(0x5e);
+                list.Add('^');
                 return;
             }
             if (text == f.ex("", 62061) || text == f.ex("", 60594))

@@ -212,7 +212,7 @@ namespace EvteNix
                 if (n.Value.MustUseFnc1)
                 {
                     length = 0;
-                    while (i < size && d.TheInts[i++] != 1001) length++;     // bad Fnc1 are marked at 1001
+                    while (i < size && d.TheInts[i++] != BarcodeData.FunctionChar1) length++;     // bad Fnc1 are marked at 1001
                 }
                 else
                 {

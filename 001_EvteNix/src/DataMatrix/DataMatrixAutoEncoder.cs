@@ -54,7 +54,7 @@ namespace EvteNix.DataMatrix
             int textCount = 0, x12Count = 0, edfCount = 0;
             while (_currentPos < length)
             {
-                if (data[_currentPos] == 2001)
+                if (data[_currentPos] == BarcodeData.EciMarker)
                 {
                     AddEncodingWithLength(DataMatrixEncoding.Ascii, 2);
                     _currentPos += 2;
@@ -343,8 +343,8 @@ namespace EvteNix.DataMatrix
         {
             switch (i)
             {
-                case 1001:
-                case 2001:
+                case BarcodeData.FunctionChar1:
+                case BarcodeData.EciMarker:
                     _currentSizeB256 += 4;
                     break;
                 default:

@@ -141,7 +141,7 @@ namespace EvteNix.DataMatrix
                         bool first = true;
                         do
                         {
-                            indexOf2001 = i.TheInts.IndexOf(2001, indexOf2001 + 1);
+                            indexOf2001 = i.TheInts.IndexOf(BarcodeData.EciMarker, indexOf2001 + 1);
                             if (first && indexOf2001 > DataTokensConsumed)
                             {
                                 //Mark tokens that are not supposed to be included in eci encoding.
@@ -274,7 +274,7 @@ namespace EvteNix.DataMatrix
         {
             switch (Data[0])
             {
-                case 2003:
+                case BarcodeData.ReaderProgrammingMarker:
                     CodewordsList[0] = 234;
                     return true;
                 default:
@@ -296,10 +296,10 @@ namespace EvteNix.DataMatrix
 
             switch (Data[0])
             {
-                case 2005:
+                case BarcodeData.Macro05Marker:
                     CodewordsList[0] = 236;
                     return true;
-                case 2006:
+                case BarcodeData.Macro06Marker:
                     CodewordsList[0] = 237;
                     return true;
 
@@ -310,7 +310,7 @@ namespace EvteNix.DataMatrix
 
         private bool ProcessStructuredAppend(BarcodeData Data)
         {
-            if (Data[0] != 2002 || Data.GetLength() < 4)
+            if (Data[0] != BarcodeData.StructuredAppendMarker || Data.GetLength() < 4)
             {
                 Error = new ErrorInfo { ErrorNumber = 15, ErrorDescription = "Not enough tokens for a complete structured append info token. Expected is something like 2002, 33, 17, 45123" };
                 return false;
@@ -356,12 +356,12 @@ namespace EvteNix.DataMatrix
             for (int k = startIndex; k < startIndex + peekOfCodewordsLength; k++)
             {
                 int current = Data[k];
-                if (current == 1001)
+                if (current == BarcodeData.FunctionChar1)
                 {
                     //FNC1 is substituted in ascii mode with byte 232, see standard
                     adds = 232;
                 }
-                else if (current == 2001)
+                else if (current == BarcodeData.EciMarker)
                 {
                     CodewordsList[codewordsUsed++] = 241; //241 is eci_indicator 
                     int k1 = Data[k + 1];
@@ -402,7 +402,7 @@ namespace EvteNix.DataMatrix
                 }
                 else
                 {
-                    if (current == 2005 || current == 2006)
+                    if (current == BarcodeData.Macro05Marker || current == BarcodeData.Macro06Marker)
                     {
                         Error = new ErrorInfo
                         {
@@ -411,7 +411,7 @@ namespace EvteNix.DataMatrix
                         };
                         return false;
                     }
-                    if (current == 2002)
+                    if (current == BarcodeData.StructuredAppendMarker)
                     {
                         Error = new ErrorInfo
                         {
@@ -420,7 +420,7 @@ namespace EvteNix.DataMatrix
                         };
                         return false;
                     }
-                    if (current == 2003)
+                    if (current == BarcodeData.ReaderProgrammingMarker)
                     {
                         Error = new ErrorInfo
                         {
@@ -635,7 +635,7 @@ namespace EvteNix.DataMatrix
                 triplet.AddRange(a);
                 return triplet;
             }
-            if (i == 1001)
+            if (i == BarcodeData.FunctionChar1)
             {
                 triplet.Add(1);
                 triplet.Add(27);
@@ -708,7 +708,7 @@ namespace EvteNix.DataMatrix
                 triplet.AddRange(a);
                 return triplet;
             }
-            if (i == 1001)
+            if (i == BarcodeData.FunctionChar1)
             {
                 triplet.Add(1);
                 triplet.Add(27);
