@@ -67,26 +67,26 @@ namespace EvteNix
             int count = list.Count;
             for (int i = 0; i < count; i++)
             {
-                AiWithValue AiWithValue = list[i];
-                AiNumber? n = Gs1AppIdentifiers.FindAi(Convert.ToInt32(AiWithValue.Ai));
+                AiWithValue aiWithValue = list[i];
+                AiNumber? n = Gs1AppIdentifiers.FindAi(Convert.ToInt32(aiWithValue.Ai));
                 if (n.HasValue)
                 {
                     AiNumber anum = n.Value;
                     string indata;
                     if (anum.RequiresCheckDigit)
                     {
-                        if (AiWithValue.Value.Length < anum.CheckDigitPosition - 1) return null;
-                        string beforeCheckDigit = AiWithValue.Value.Substring(0, anum.CheckDigitPosition - 1);
+                        if (aiWithValue.Value.Length < anum.CheckDigitPosition - 1) return null;
+                        string beforeCheckDigit = aiWithValue.Value.Substring(0, anum.CheckDigitPosition - 1);
                         string afterCheckDigit = "";
-                        if (AiWithValue.Value.Length >= anum.CheckDigitPosition)
-                            afterCheckDigit = AiWithValue.Value.Substring(anum.CheckDigitPosition);
+                        if (aiWithValue.Value.Length >= anum.CheckDigitPosition)
+                            afterCheckDigit = aiWithValue.Value.Substring(anum.CheckDigitPosition);
                         string checkDigit = Mod10(beforeCheckDigit);
                         if (checkDigit == "") return null;
                         indata = beforeCheckDigit + checkDigit + afterCheckDigit;
                     }
                     else
                     {
-                        indata = AiWithValue.Value;
+                        indata = aiWithValue.Value;
                     }
 
                     int minLength = anum.MinLengthNumeric + anum.MinLengthText;
@@ -128,18 +128,18 @@ namespace EvteNix
         {
             if (string.IsNullOrEmpty(input)) return "";
             int len = input.Length;
-            int pos = 0;
+            int sum = 0;
             for (int i = len - 1; i >= 0; i--)
             {
                 int digit = input[i] - '0';
                 if (digit < 0 || digit > 9) return "";
                 if ((len - i) % 2 == 0)
-                    pos += digit;
+                    sum += digit;
                 else
-                    pos += 3 * digit;
-                pos %= 10;
+                    sum += 3 * digit;
+                sum %= 10;
             }
-            int rv = 10 - pos;
+            int rv = 10 - sum;
             if (rv == 10) rv = 0;
             return rv.ToString();
         }
@@ -154,14 +154,14 @@ namespace EvteNix
         {
 
             List<AiWithValue> rv = new List<AiWithValue>();
-            var match = Regex.Matches(input, f.ex("", 60144));
+            var matches = Regex.Matches(input, f.ex("", 60144));
             int cnt = 0;
-            foreach (Match match2 in match)
+            foreach (Match match in matches)
             {
-                if (string.IsNullOrEmpty(match2.Value)) continue;
-                cnt += match2.Value.Length;
-                string ai = match2.Groups[f.ex("", 59280)].Captures[0].Value;
-                string val = match2.Groups[f.ex("", 62634)].Captures[0].Value;
+                if (string.IsNullOrEmpty(match.Value)) continue;
+                cnt += match.Value.Length;
+                string ai = match.Groups[f.ex("", 59280)].Captures[0].Value;
+                string val = match.Groups[f.ex("", 62634)].Captures[0].Value;
                 rv.Add(new AiWithValue(ai, val));
             }
             if (cnt != input.Length) return null;
@@ -190,9 +190,9 @@ namespace EvteNix
             for (int i = 0; i < size;)
             {
                 if (i + 2 >= size) return null;
-                int n2 = d.TheInts[i++] - '0';
-                int n3 = d.TheInts[i++] - '0';
-                int ai = n2 * 10 + n3;
+                int firstDigit = d.TheInts[i++] - '0';
+                int secondDigit = d.TheInts[i++] - '0';
+                int ai = firstDigit * 10 + secondDigit;
                 AiNumber? n = Gs1AppIdentifiers.FindAi(ai);
                 if (!n.HasValue && i + 1 < size)
                 {
@@ -208,11 +208,11 @@ namespace EvteNix
                 string val = "";
 
                 int length;
-                int indexate = i;
+                int valueStart = i;
                 if (n.Value.MustUseFnc1)
                 {
                     length = 0;
-                    while (i < size && d.TheInts[i++] != BarcodeData.FunctionChar1) length++;     // bad Fnc1 are marked at 1001
+                    while (i < size && d.TheInts[i++] != 1001) length++;     // bad Fnc1 are marked at 1001
                 }
                 else
                 {
@@ -220,13 +220,12 @@ namespace EvteNix
                     i += length;
                 }
 
-                for (int j = indexate; j < indexate + length; j++)
+                for (int j = valueStart; j < valueStart + length; j++)
                 {
-                    if (indexate + length > size) return null;
+                    if (valueStart + length > size) return null;
                     val += ((char)(d.TheInts[j])).ToString();
                 }
-                AiWithValue AiWithValue = new AiWithValue(n.Value.AiAsText, val);
-                rv.Add(AiWithValue);
+                rv.Add(new AiWithValue(n.Value.AiAsText, val));
             }
 
             return rv;
@@ -308,23 +307,23 @@ namespace EvteNix
             int count = input.Count;
             for (int i = 0; i < count; i++)
             {
-                AiWithValue i2 = input[i];
+                AiWithValue aiWithValue = input[i];
                 if (!string.IsNullOrEmpty(rv)) if (!stackOnLines) rv += betweenText;
                 if (format == Gs1AiTextFormat.Question)
                 {
-                    rv += new string('?', i2.Ai.Length + i2.Value.Length);
+                    rv += new string('?', aiWithValue.Ai.Length + aiWithValue.Value.Length);
                 }
-                else if (format == Gs1AiTextFormat.Unspaced && i2.Ai == f.ex("", 61147))
+                else if (format == Gs1AiTextFormat.Unspaced && aiWithValue.Ai == f.ex("", 61147))
                 {
                     rv += f.ex("", 58882);
                 }
-                else if (format == Gs1AiTextFormat.Unspaced && i2.Ai == f.ex("", 62047))
+                else if (format == Gs1AiTextFormat.Unspaced && aiWithValue.Ai == f.ex("", 62047))
                 {
                     rv += f.ex("", 59378);
                 }
                 else
                 {
-                    rv += f.ex("", 59132) + sqQuestionMarks.Substring(0, i2.Ai.Length) + f.ex("", 61336) + betweenText + sqQuestionMarks.Substring(0, i2.Value.Length);
+                    rv += f.ex("", 59132) + sqQuestionMarks.Substring(0, aiWithValue.Ai.Length) + f.ex("", 61336) + betweenText + sqQuestionMarks.Substring(0, aiWithValue.Value.Length);
                 }
                 if (stackOnLines)
                 {

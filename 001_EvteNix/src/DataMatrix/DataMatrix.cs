@@ -249,8 +249,7 @@ namespace EvteNix.DataMatrix
 
             if (valid)
             {
-                string ret = EncodeIntoFontFourBit(barcode);
-                return ret;
+                return EncodeIntoFontFourBit(barcode);
             }
             else
                 return "";
@@ -267,10 +266,9 @@ namespace EvteNix.DataMatrix
             {
                 for (int x = 0; x < width; x += 2)
                 {
-                    int i = 8;
                     BitVector32 b = new BitVector32(0);
 
-                    b[i] = barcode[y * width + x];
+                    b[8] = barcode[y * width + x];
                     b[4] = (x + 1 < width) ? barcode[y * width + x + 1] : false;
 
                     b[2] = (y + 1 < height) ? barcode[(y + 1) * width + x] : false;
@@ -297,10 +295,9 @@ namespace EvteNix.DataMatrix
             {
                 for (int x = 0; x < width; x += 2)
                 {
-                    int i = 32;
                     BitVector32 b = new BitVector32(0);
 
-                    b[i] = barcode[y * width + x];
+                    b[32] = barcode[y * width + x];
                     b[16] = (x + 1 < width) ? barcode[y * width + x + 1] : false;
 
                     b[8] = (y + 1 < height) ? barcode[(y + 1) * width + x] : false;
@@ -339,15 +336,12 @@ namespace EvteNix.DataMatrix
 
         private bool EncodeBarcode(BarcodeData data, out BitArray barcode, SymbolDesc requestedSize, out SymbolDesc actualSize)
         {
-            byte[] codewords = new byte[2178];
-            byte[] allCcw = codewords;
+            byte[] allCcw = new byte[2178];
             int ccwUsed = -1;
 
             // Choose the appropriate encodation scheme and apply it
             DataMatrixTextEncoder encoder = new DataMatrixTextEncoder(DataMatrixEncoding);
-            bool isItem = encoder.Encode(data, ref allCcw, ref ccwUsed, requestedSize);
-
-            if (!isItem)
+            if (!encoder.Encode(data, ref allCcw, ref ccwUsed, requestedSize))
             {
                 barcode = null;
                 actualSize = null;

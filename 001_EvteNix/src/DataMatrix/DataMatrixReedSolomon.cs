@@ -32,10 +32,8 @@ namespace EvteNix.DataMatrix
         private static void ReedSolomon(byte[] wd, int start, int ecclen, int rsGFSize, int rsGFPoly)
         {
             int i, j;
-            int[] antilog = new int[rsGFSize];
-            int[] temp = new int[rsGFSize];
-            int[] alog = antilog;
-            int[] log = temp;
+            int[] alog = new int[rsGFSize];
+            int[] log = new int[rsGFSize];
             log[0] = 1 - rsGFSize;
             alog[0] = 1;
             for (i = 1; i < rsGFSize; i++)
@@ -55,9 +53,9 @@ namespace EvteNix.DataMatrix
                 rsGFGenPoly[i] = rsGFGenPoly[i - 1];
                 for (j = i - 1; j >= 1; j--)
                 {
-                    rsGFGenPoly[j] = rsGFGenPoly[j - 1] ^ Prod(rsGFGenPoly[j], alog[i], log, antilog, rsGFSize);
+                    rsGFGenPoly[j] = rsGFGenPoly[j - 1] ^ Prod(rsGFGenPoly[j], alog[i], log, alog, rsGFSize);
                 }
-                rsGFGenPoly[0] = Prod(rsGFGenPoly[0], alog[i], log, antilog, rsGFSize);
+                rsGFGenPoly[0] = Prod(rsGFGenPoly[0], alog[i], log, alog, rsGFSize);
             }
 
             for (i = start; i <= start + ecclen; i++)
@@ -66,7 +64,7 @@ namespace EvteNix.DataMatrix
             {
                 int s = wd[start] ^ wd[i];
                 for (j = 0; j < ecclen; j++)
-                    wd[start + j] = (byte) (wd[start + j + 1] ^ Prod(s, rsGFGenPoly[ecclen - j - 1], log, antilog, rsGFSize));
+                    wd[start + j] = (byte) (wd[start + j + 1] ^ Prod(s, rsGFGenPoly[ecclen - j - 1], log, alog, rsGFSize));
             }
         }
 
@@ -78,22 +76,22 @@ namespace EvteNix.DataMatrix
         // --------------------------------------------------
         // ------ Interleaving of blocks if necessary -----//
         // --------------------------------------------------
-        public static void ReedSolomonInterleaveCodewords(byte[] i, SymbolDesc wwd)
+        public static void ReedSolomonInterleaveCodewords(byte[] codewords, SymbolDesc symbol)
         {
-            int total = wwd.DataCodewords + wwd.ErrorCodewords;
-            int blocks = wwd.InterleavedBlocksCount;
+            int total = symbol.DataCodewords + symbol.ErrorCodewords;
+            int blocks = symbol.InterleavedBlocksCount;
             for (int b = 0; b < blocks; b++)
             {
-                int l = (wwd.DataCodewords + blocks - 1 - b)/blocks;
-                int r = wwd.ErrorCodewords/wwd.InterleavedBlocksCount;
-                byte[] temp = new byte[l + r + 1];
+                int l = (symbol.DataCodewords + blocks - 1 - b)/blocks;
+                int r = symbol.ErrorCodewords/blocks;
+                byte[] block = new byte[l + r + 1];
                 int n = 0;
-                for (int p = b; p < wwd.DataCodewords; p += blocks)
-                    temp[n++] = i[p];
-                ReedSolomonEcc200(temp, l, r);
+                for (int p = b; p < symbol.DataCodewords; p += blocks)
+                    block[n++] = codewords[p];
+                ReedSolomonEcc200(block, l, r);
                 n = 0;
-                for (int p = wwd.DataCodewords + (b + blocks - wwd.DataCodewords % blocks) % blocks; p < total; p += blocks)
-                    i[p] = temp[l + n++];
+                for (int p = symbol.DataCodewords + (b + blocks - symbol.DataCodewords % blocks) % blocks; p < total; p += blocks)
+                    codewords[p] = block[l + n++];
             }
         }
     }

@@ -144,7 +144,7 @@ namespace EvteNix.DataMatrix
 		/**
 		 * Places the codewords into the symbol and adds the finder and timing patterns around each data region.
 		*/
-		public void FillDotArray(out BitArray dotArray, byte[] bytCharacterFile, SymbolDesc sym)
+		public void FillDotArray(out BitArray dotArray, byte[] codewords, SymbolDesc sym)
 		{
 			_nrow=sym.MappingMatrixSizeRows;
 			_ncol=sym.MappingMatrixSizeCols;
@@ -158,7 +158,7 @@ namespace EvteNix.DataMatrix
 
 			for (int p=0; p < (sym.DataCodewords+sym.ErrorCodewords); p++) 
 			{
-				byte currByte = bytCharacterFile[p];
+				byte currByte = codewords[p];
 				for(int m=128,n=1;m>=1;m/=2,n++) 
 				{
 					bool bit = ((currByte&m)!=0);
@@ -174,7 +174,7 @@ namespace EvteNix.DataMatrix
 			dotArray = new BitArray(sym.SymbolSizeCols*sym.SymbolSizeRows, false);
 
 			int regionRows = sym.DataRegionSizeRows;
-			int thickness = sym.DataRegionSizeCols;
+			int regionCols = sym.DataRegionSizeCols;
 			int cnt=0;
 			for(int y2=0; y2 < sym.SymbolSizeRows; y2++) 
 			{
@@ -191,11 +191,11 @@ namespace EvteNix.DataMatrix
 					for(int x2=0; x2 < sym.SymbolSizeCols; x2++) 
 					{
 						int idx = y2*sym.SymbolSizeCols + x2;
-						if(x2 % (thickness+2) == 0) 
+						if(x2 % (regionCols+2) == 0) 
 						{
 							dotArray[idx]=true;
 						} 
-						else if(x2 % (thickness+2) == thickness+1) 
+						else if(x2 % (regionCols+2) == regionCols+1) 
 						{
 							if(y2%2!=0) dotArray[idx]=true;
 						} 

@@ -6,7 +6,7 @@ namespace EvteNix.DataMatrix
 {
     /// <summary>
     /// The DataMatrixTextEncoder is responsible for converting the provided input
-    /// data respectively the <paramref name="BarcodeData">i</paramref> into the respective barcode bytes aka
+    /// data respectively the <paramref name="data"/> into the respective barcode bytes aka
     /// data codewords. This function handles the construction and filling
     /// of data codewords and the eventual switching to another symbol size.
     /// </summary>
@@ -58,7 +58,7 @@ namespace EvteNix.DataMatrix
         {
             _encodingScheme = encodingScheme;
         }
-        public bool Encode(BarcodeData i, ref byte[] encBytes, ref int usedBytes, SymbolDesc desc)
+        public bool Encode(BarcodeData data, ref byte[] encBytes, ref int usedBytes, SymbolDesc desc)
         {
             CodewordsList = encBytes;
             HowManyDataCodewordsUsedUp = 0;
@@ -67,20 +67,20 @@ namespace EvteNix.DataMatrix
 
             bool retVal = false;
 
-            if (i.ContainsReaderProgrammingChar)
+            if (data.ContainsReaderProgrammingChar)
             {
-                if (i.ContainsMacroChar)
+                if (data.ContainsMacroChar)
                 {
                     Error = new ErrorInfo { ErrorNumber = 11, ErrorDescription = "" };
                     return false;
 
                 }
-                if (i.ContainsStructuredAppend)
+                if (data.ContainsStructuredAppend)
                 {
                     Error = new ErrorInfo { ErrorNumber = 12, ErrorDescription = "" };
                     return false;
                 }
-                if (ProcessReaderProgrammingChar(i))
+                if (ProcessReaderProgrammingChar(data))
                 {
                     HowManyDataCodewordsUsedUp = 1;
                     DataTokensConsumed = 1;
@@ -92,14 +92,14 @@ namespace EvteNix.DataMatrix
                 }
 
             }
-            if (i.ContainsMacroChar)
+            if (data.ContainsMacroChar)
             {
-                if (i.ContainsStructuredAppend)
+                if (data.ContainsStructuredAppend)
                 {
                     Error = new ErrorInfo { ErrorNumber = 11, ErrorDescription = "" };
                     return false;
                 }
-                if (ProcessMacroChar(i))
+                if (ProcessMacroChar(data))
                 {
                     HowManyDataCodewordsUsedUp = 1;
                     DataTokensConsumed = 1;
@@ -110,9 +110,9 @@ namespace EvteNix.DataMatrix
                 }
             }
 
-            if (i.ContainsStructuredAppend)
+            if (data.ContainsStructuredAppend)
             {
-                if (ProcessStructuredAppend(i))
+                if (ProcessStructuredAppend(data))
                 {
                     HowManyDataCodewordsUsedUp = 4;
                     DataTokensConsumed = 4;
@@ -123,25 +123,25 @@ namespace EvteNix.DataMatrix
                 }
             }
 
-            int peekOfCodewordsLength = i.GetLength() - DataTokensConsumed;
+            int peekOfCodewordsLength = data.GetLength() - DataTokensConsumed;
 
             switch (_encodingScheme)
             {
                 case DataMatrixEncoding.Auto:
-                    retVal = EncodeAuto(i, DataTokensConsumed);
+                    retVal = EncodeAuto(data, DataTokensConsumed);
                     break;
                 case DataMatrixEncoding.Ascii:
-                    retVal = EncodeAscii(i, DataTokensConsumed, peekOfCodewordsLength);
+                    retVal = EncodeAscii(data, DataTokensConsumed, peekOfCodewordsLength);
                     break;
                 case DataMatrixEncoding.Base256:
-                    if (i.ContainsEci)
+                    if (data.ContainsEci)
                     {
                         List<int> indicesOfEciSecondParts = new List<int>();
                         int indexOf2001 = -1;
                         bool first = true;
                         do
                         {
-                            indexOf2001 = i.TheInts.IndexOf(BarcodeData.EciMarker, indexOf2001 + 1);
+                            indexOf2001 = data.TheInts.IndexOf(BarcodeData.EciMarker, indexOf2001 + 1);
                             if (first && indexOf2001 > DataTokensConsumed)
                             {
                                 //Mark tokens that are not supposed to be included in eci encoding.
@@ -154,18 +154,18 @@ namespace EvteNix.DataMatrix
 
                         for (int k = 0; k < indicesOfEciSecondParts.Count; k++)
                         {
-                            int endIndex = k + 1 < indicesOfEciSecondParts.Count ? indicesOfEciSecondParts[k + 1] : i.GetLength();
+                            int endIndex = k + 1 < indicesOfEciSecondParts.Count ? indicesOfEciSecondParts[k + 1] : data.GetLength();
                             if (indicesOfEciSecondParts[k] == -2)
                             {
-                                retVal = EncodeByte(i, DataTokensConsumed, endIndex - DataTokensConsumed, false);
+                                retVal = EncodeByte(data, DataTokensConsumed, endIndex - DataTokensConsumed, false);
                             }
                             else
                             {
-                                EncodeAscii(i, indicesOfEciSecondParts[k], 2);
+                                EncodeAscii(data, indicesOfEciSecondParts[k], 2);
                                 int length = endIndex - (indicesOfEciSecondParts[k] + 2);
                                 bool end = k == indicesOfEciSecondParts.Count - 1;
                                 if (length > 0)
-                                    retVal = EncodeByte(i, indicesOfEciSecondParts[k] + 2, length, end);
+                                    retVal = EncodeByte(data, indicesOfEciSecondParts[k] + 2, length, end);
                             }
                             if (!retVal)
                             {
@@ -181,20 +181,20 @@ namespace EvteNix.DataMatrix
                     }
                     else
                     {
-                        retVal = EncodeByte(i, DataTokensConsumed, peekOfCodewordsLength, true);
+                        retVal = EncodeByte(data, DataTokensConsumed, peekOfCodewordsLength, true);
                     }
                     break;
                 case DataMatrixEncoding.C40:
-                    retVal = EncodeC40OrText(i, DataTokensConsumed, peekOfCodewordsLength, DataMatrixEncoding.C40);
+                    retVal = EncodeC40OrText(data, DataTokensConsumed, peekOfCodewordsLength, DataMatrixEncoding.C40);
                     break;
                 case DataMatrixEncoding.Text:
-                    retVal = EncodeC40OrText(i, DataTokensConsumed, peekOfCodewordsLength, DataMatrixEncoding.Text);
+                    retVal = EncodeC40OrText(data, DataTokensConsumed, peekOfCodewordsLength, DataMatrixEncoding.Text);
                     break;
                 case DataMatrixEncoding.X12:
-                    retVal = EncodeAnsiX12(i, DataTokensConsumed, peekOfCodewordsLength);
+                    retVal = EncodeAnsiX12(data, DataTokensConsumed, peekOfCodewordsLength);
                     break;
                 case DataMatrixEncoding.Edifact:
-                    retVal = EncodeEdifact(i, DataTokensConsumed, peekOfCodewordsLength, true);
+                    retVal = EncodeEdifact(data, DataTokensConsumed, peekOfCodewordsLength, true);
 
                     break;
             }
@@ -210,12 +210,12 @@ namespace EvteNix.DataMatrix
         /// with objects that count how many characters/codewords remaining in the current <see cref="SymbolDesc">symboldescription</see> the current
         /// simulated <see cref="EncWithLength">encoding</see> will fill.
         /// </summary>
-        /// <param name="i"> The input data.</param>
-        /// <param name="startIndex"> Number of tokens in <paramref name="BarcodeData">i</paramref>, that are not meant to be encoded.</param>
+        /// <param name="data"> The input data.</param>
+        /// <param name="startIndex"> Number of tokens in <paramref name="data"/>, that are not meant to be encoded.</param>
         /// <returns>True, if there was no encoding error, else false</returns>
-        private bool EncodeAuto(BarcodeData i, int startIndex)
+        private bool EncodeAuto(BarcodeData data, int startIndex)
         {
-            DataMatrixAutoEncoder autoenc = new DataMatrixAutoEncoder(i, startIndex);
+            DataMatrixAutoEncoder autoenc = new DataMatrixAutoEncoder(data, startIndex);
             List<EncWithLength> encodings = autoenc.ProcessData();
             if (encodings == null)
             {
@@ -234,22 +234,22 @@ namespace EvteNix.DataMatrix
                 switch (t.Encoding)
                 {
                     case DataMatrixEncoding.Ascii:
-                        success = EncodeAscii(i, DataTokensConsumed, t.CountOfCharacters);
+                        success = EncodeAscii(data, DataTokensConsumed, t.CountOfCharacters);
                         break;
                     case DataMatrixEncoding.C40:
-                        success = EncodeC40OrText(i, DataTokensConsumed, t.CountOfCharacters, DataMatrixEncoding.C40);
+                        success = EncodeC40OrText(data, DataTokensConsumed, t.CountOfCharacters, DataMatrixEncoding.C40);
                         break;
                     case DataMatrixEncoding.Text:
-                        success = EncodeC40OrText(i, DataTokensConsumed, t.CountOfCharacters, DataMatrixEncoding.Text);
+                        success = EncodeC40OrText(data, DataTokensConsumed, t.CountOfCharacters, DataMatrixEncoding.Text);
                         break;
                     case DataMatrixEncoding.X12:
-                        success = EncodeAnsiX12(i, DataTokensConsumed, t.CountOfCharacters);
+                        success = EncodeAnsiX12(data, DataTokensConsumed, t.CountOfCharacters);
                         break;
                     case DataMatrixEncoding.Edifact:
-                        success = EncodeEdifact(i, DataTokensConsumed, t.CountOfCharacters, end);
+                        success = EncodeEdifact(data, DataTokensConsumed, t.CountOfCharacters, end);
                         break;
                     case DataMatrixEncoding.Base256:
-                        success = EncodeByte(i, DataTokensConsumed, t.CountOfCharacters, end);
+                        success = EncodeByte(data, DataTokensConsumed, t.CountOfCharacters, end);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(t.Encoding), "This encoding scheme is not known.");
@@ -938,8 +938,7 @@ namespace EvteNix.DataMatrix
         private static int? GetEdifactChar(int current)
         {
 
-            int limit = current;
-            if (limit <= 94 && limit >= 64)
+            if (current <= 94 && current >= 64)
             {
                 return current - 64;
             }
@@ -953,7 +952,7 @@ namespace EvteNix.DataMatrix
         {
             int codewordsUsed = HowManyDataCodewordsUsedUp;
             CodewordsList[codewordsUsed++] = 240;
-            int[] Current = new int[peekOfCodewordsLength];
+            int[] edifactValues = new int[peekOfCodewordsLength];
             int HowManyEdifactCharsToFollow = 0;
             int ecivalue = -1;
             if (Data.GetLength() > 1)
@@ -974,7 +973,7 @@ namespace EvteNix.DataMatrix
                     };
                     return false;
                 }
-                Current[HowManyEdifactCharsToFollow++] = r.Value;
+                edifactValues[HowManyEdifactCharsToFollow++] = r.Value;
             }
 
             SymbolDesc destinedDescription = TargetSymbolDesc;
@@ -984,13 +983,13 @@ namespace EvteNix.DataMatrix
                 int rest = HowManyEdifactCharsToFollow - k;
                 if (capacity >= 3 && rest >= 4)
                 {
-                    int w = (Current[k + 0] << 18) + (Current[k + 1] << 12) + (Current[k + 2] << 6) + Current[k + 3];
-                    int foo = (w & 0x00FF0000) >> 16;
-                    int bar = (w & 0x0000FF00) >> 8;
-                    int barfoo = (w & 0x000000FF);
-                    CodewordsList[codewordsUsed++] = (byte)foo;
-                    CodewordsList[codewordsUsed++] = (byte)bar;
-                    CodewordsList[codewordsUsed++] = (byte)barfoo;
+                    int w = (edifactValues[k + 0] << 18) + (edifactValues[k + 1] << 12) + (edifactValues[k + 2] << 6) + edifactValues[k + 3];
+                    int first = (w & 0x00FF0000) >> 16;
+                    int second = (w & 0x0000FF00) >> 8;
+                    int third = (w & 0x000000FF);
+                    CodewordsList[codewordsUsed++] = (byte)first;
+                    CodewordsList[codewordsUsed++] = (byte)second;
+                    CodewordsList[codewordsUsed++] = (byte)third;
 
                     if (rest == 4 && (!end || capacity < 4 || capacity > 6))
                         CodewordsList[codewordsUsed++] = 124;
@@ -999,40 +998,40 @@ namespace EvteNix.DataMatrix
                 }
                 if (capacity >= 3 && rest == 3)
                 {
-                    int w = (Current[k + 0] << 18) + (Current[k + 1] << 12) + (Current[k + 2] << 6) + 31;
+                    int w = (edifactValues[k + 0] << 18) + (edifactValues[k + 1] << 12) + (edifactValues[k + 2] << 6) + 31;
 
-                    int foo = (w & 0x00FF0000) >> 16;
-                    int bar = (w & 0x0000FF00) >> 8;
-                    int barfoo = (w & 0x000000FF);
-                    CodewordsList[codewordsUsed++] = (byte)foo;
-                    CodewordsList[codewordsUsed++] = (byte)bar;
-                    CodewordsList[codewordsUsed++] = (byte)barfoo;
+                    int first = (w & 0x00FF0000) >> 16;
+                    int second = (w & 0x0000FF00) >> 8;
+                    int third = (w & 0x000000FF);
+                    CodewordsList[codewordsUsed++] = (byte)first;
+                    CodewordsList[codewordsUsed++] = (byte)second;
+                    CodewordsList[codewordsUsed++] = (byte)third;
 
 
                     continue;
                 }
                 if (capacity >= 3 && rest == 2)
                 {
-                    int w = (Current[k + 0] << 18) + (Current[k + 1] << 12) + (31 << 6);
+                    int w = (edifactValues[k + 0] << 18) + (edifactValues[k + 1] << 12) + (31 << 6);
 
-                    int foo = (w & 0x00FF0000) >> 16;
-                    int bar = (w & 0x0000FF00) >> 8;
-                    int barfoo = (w & 0x000000FF);
-                    CodewordsList[codewordsUsed++] = (byte)foo;
-                    CodewordsList[codewordsUsed++] = (byte)bar;
-                    CodewordsList[codewordsUsed++] = (byte)barfoo;
+                    int first = (w & 0x00FF0000) >> 16;
+                    int second = (w & 0x0000FF00) >> 8;
+                    int third = (w & 0x000000FF);
+                    CodewordsList[codewordsUsed++] = (byte)first;
+                    CodewordsList[codewordsUsed++] = (byte)second;
+                    CodewordsList[codewordsUsed++] = (byte)third;
 
 
                     continue;
                 }
                 if (capacity >= 3 && rest == 1)
                 {
-                    int w = (Current[k + 0] << 18) + (31 << 12);
+                    int w = (edifactValues[k + 0] << 18) + (31 << 12);
 
-                    int foo = (w & 0x00FF0000) >> 16;
-                    int bar = (w & 0x0000FF00) >> 8;
-                    CodewordsList[codewordsUsed++] = (byte)foo;
-                    CodewordsList[codewordsUsed++] = (byte)bar;
+                    int first = (w & 0x00FF0000) >> 16;
+                    int second = (w & 0x0000FF00) >> 8;
+                    CodewordsList[codewordsUsed++] = (byte)first;
+                    CodewordsList[codewordsUsed++] = (byte)second;
 
 
                     continue;
