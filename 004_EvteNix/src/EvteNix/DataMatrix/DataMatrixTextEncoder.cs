@@ -15,7 +15,7 @@ namespace EvteNix.DataMatrix
         private readonly DataMatrixEncoding _encoding;
         public ErrorInfo Error { get; set; } = new ErrorInfo();
         
-        private int _formatID;
+        private int _codewordsUsed;
         private int _actualLengthUsed;
         private byte[] _byteArray;
         private SymbolDesc _forcedSymbolDesc;
@@ -27,10 +27,10 @@ namespace EvteNix.DataMatrix
             _encoding = encoding;
         }
 
-        public bool Encode(BarcodeData t, ref byte[] d, ref int l, SymbolDesc sym)
+        public bool Encode(BarcodeData fullText, ref byte[] codewords, ref int codewordCount, SymbolDesc sym)
         {
-            _byteArray = d;
-            _formatID = 0;
+            _byteArray = codewords;
+            _codewordsUsed = 0;
 
             //Actual length is that minus prefix for FNC1 or MACRO
             _actualLengthUsed = 0;
@@ -39,9 +39,9 @@ namespace EvteNix.DataMatrix
 
             bool retVal = false;
 
-            if (t.ContainsReaderProgrammingChar)
+            if (fullText.ContainsReaderProgrammingChar)
             {
-                if (t.ContainsMacroChar)
+                if (fullText.ContainsMacroChar)
                 {
                     Error = new ErrorInfo()
                     {
@@ -51,7 +51,7 @@ namespace EvteNix.DataMatrix
                     return false;
                 }
 
-                if (t.ContainsStructuredAppend)
+                if (fullText.ContainsStructuredAppend)
                 {
                     Error = new ErrorInfo()
                     {
@@ -61,9 +61,9 @@ namespace EvteNix.DataMatrix
                     return false;
                 }
 
-                if (ProcessReaderProgrammingChar(t))
+                if (ProcessReaderProgrammingChar(fullText))
                 {
-                    _formatID = 1;
+                    _codewordsUsed = 1;
                     _actualLengthUsed = 1;
                 }
                 else
@@ -73,9 +73,9 @@ namespace EvteNix.DataMatrix
             }
 
 
-            if (t.ContainsMacroChar)
+            if (fullText.ContainsMacroChar)
             {
-                if (t.ContainsStructuredAppend)
+                if (fullText.ContainsStructuredAppend)
                 {
                     Error = new ErrorInfo()
                     {
@@ -85,9 +85,9 @@ namespace EvteNix.DataMatrix
                     return false;
                 }
 
-                if (ProcessMacroChar(t))
+                if (ProcessMacroChar(fullText))
                 {
-                    _formatID = 1;
+                    _codewordsUsed = 1;
                     _actualLengthUsed = 1;
                 }
                 else
@@ -96,11 +96,11 @@ namespace EvteNix.DataMatrix
                 }
             }
 
-            if (t.ContainsStructuredAppend)
+            if (fullText.ContainsStructuredAppend)
             {
-                if (ProcessStructuredAppend(t))
+                if (ProcessStructuredAppend(fullText))
                 {
-                    _formatID = 4;
+                    _codewordsUsed = 4;
                     _actualLengthUsed = 4;
                 }
                 else
@@ -109,19 +109,19 @@ namespace EvteNix.DataMatrix
                 }
             }
 
-            int lengthToUse = t.GetLength() - _actualLengthUsed;
+            int lengthToUse = fullText.GetLength() - _actualLengthUsed;
 
             switch (_encoding)
             {
                 case DataMatrixEncoding.Auto:
-                    retVal = EncodeAuto(t, _actualLengthUsed);
+                    retVal = EncodeAuto(fullText, _actualLengthUsed);
                     break;
                 case DataMatrixEncoding.Ascii:
-                    retVal = EncodeAscii(t, _actualLengthUsed, lengthToUse);
+                    retVal = EncodeAscii(fullText, _actualLengthUsed, lengthToUse);
                     break;
                 #region Byte
                 case DataMatrixEncoding.Base256:
-                    if (t.ContainsEci)
+                    if (fullText.ContainsEci)
                     {
                         var indexOfEci = new List<int>();
 
@@ -130,7 +130,7 @@ namespace EvteNix.DataMatrix
                         int ind = -1;
                         do
                         {
-                            ind = t.TheInts.IndexOf(InternalEci, ind + 1);
+                            ind = fullText.TheInts.IndexOf(InternalEci, ind + 1);
 
                             if (isFirst && ind > _actualLengthUsed)
                             {
@@ -146,23 +146,23 @@ namespace EvteNix.DataMatrix
 
                         for (int i = 0; i < indexOfEci.Count; i++)
                         {
-                            int endIndex = (i + 1 >= indexOfEci.Count) ? t.GetLength() : indexOfEci[i + 1];
+                            int endIndex = (i + 1 >= indexOfEci.Count) ? fullText.GetLength() : indexOfEci[i + 1];
 
                             if (indexOfEci[i] == -2)
                             {
-                                retVal = EncodeByte(t, _actualLengthUsed, endIndex - _actualLengthUsed, false);
+                                retVal = EncodeByte(fullText, _actualLengthUsed, endIndex - _actualLengthUsed, false);
                             }
                             else
                             {
                                 //Encode ECI sequence
                                 //Actually we don't need to use auto here. We know value is 0-999999
-                                EncodeAscii(t, indexOfEci[i], 2);
+                                EncodeAscii(fullText, indexOfEci[i], 2);
 
                                 //Then actual data as byte mode
                                 int lengthOfByteEntry = endIndex - (indexOfEci[i] + 2);
                                 bool lastEntry = i == indexOfEci.Count - 1;
                                 if (lengthOfByteEntry > 0)
-                                    retVal = EncodeByte(t, indexOfEci[i] + 2, lengthOfByteEntry, lastEntry);
+                                    retVal = EncodeByte(fullText, indexOfEci[i] + 2, lengthOfByteEntry, lastEntry);
                             }
 
                             if (!retVal)
@@ -181,28 +181,28 @@ namespace EvteNix.DataMatrix
                     {
                         //Encode without ECI
 
-                        retVal = EncodeByte(t, _actualLengthUsed, lengthToUse, true);
+                        retVal = EncodeByte(fullText, _actualLengthUsed, lengthToUse, true);
                     }
 
                     break;
                 #endregion
                 #region SingleModulation
                 case DataMatrixEncoding.C40:
-                    retVal = EncodeC40OrText(t, _actualLengthUsed, lengthToUse, DataMatrixEncoding.C40);
+                    retVal = EncodeC40OrText(fullText, _actualLengthUsed, lengthToUse, DataMatrixEncoding.C40);
                     break;
                 case DataMatrixEncoding.Text:
-                    retVal = EncodeC40OrText(t, _actualLengthUsed, lengthToUse, DataMatrixEncoding.Text);
+                    retVal = EncodeC40OrText(fullText, _actualLengthUsed, lengthToUse, DataMatrixEncoding.Text);
                     break;
                 case DataMatrixEncoding.X12:
-                    retVal = EncodeAnsiX12(t, _actualLengthUsed, lengthToUse);
+                    retVal = EncodeAnsiX12(fullText, _actualLengthUsed, lengthToUse);
                     break;
                 case DataMatrixEncoding.Edifact:
-                    retVal = EncodeEdifact(t, _actualLengthUsed, lengthToUse, true);
+                    retVal = EncodeEdifact(fullText, _actualLengthUsed, lengthToUse, true);
                     break;
                     #endregion
             }
 
-            l = _formatID;
+            codewordCount = _codewordsUsed;
 
             return retVal;
         }
@@ -373,7 +373,7 @@ namespace EvteNix.DataMatrix
 
         private bool EncodeAscii(BarcodeData fullText, int startIndex, int lengthOfText)
         {
-            int tempFormatID = _formatID;
+            int codewordsUsed = _codewordsUsed;
 
             for (int i = startIndex; i < startIndex + lengthOfText; i++)
             {
@@ -381,27 +381,27 @@ namespace EvteNix.DataMatrix
 
                 if (actualAsciiVal == InternalFnc1)
                 {
-                    _byteArray[tempFormatID++] = 232;
+                    _byteArray[codewordsUsed++] = 232;
                 }
                 else if (actualAsciiVal == InternalEci)
                 {
-                    _byteArray[tempFormatID++] = 241;
+                    _byteArray[codewordsUsed++] = 241;
 
                     int eciValue = fullText[i + 1];
                     if (eciValue >= 0 && eciValue <= 126)
                     {
-                        _byteArray[tempFormatID++] = (byte)(eciValue + 1);
+                        _byteArray[codewordsUsed++] = (byte)(eciValue + 1);
                     }
                     else if (eciValue >= 127 && eciValue <= 16382)
                     {
-                        _byteArray[tempFormatID++] = (byte)((eciValue - 127) / 254 + 128);
-                        _byteArray[tempFormatID++] = (byte)((eciValue - 127) % 254 + 1);
+                        _byteArray[codewordsUsed++] = (byte)((eciValue - 127) / 254 + 128);
+                        _byteArray[codewordsUsed++] = (byte)((eciValue - 127) % 254 + 1);
                     }
                     else if (eciValue >= 16383 && eciValue <= 999999)
                     {
-                        _byteArray[tempFormatID++] = (byte)((eciValue - 16383) / 64516 + 192);
-                        _byteArray[tempFormatID++] = (byte)((eciValue - 16383) / 254 % 254 + 1);
-                        _byteArray[tempFormatID++] = (byte)((eciValue - 16383) % 254 + 1);
+                        _byteArray[codewordsUsed++] = (byte)((eciValue - 16383) / 64516 + 192);
+                        _byteArray[codewordsUsed++] = (byte)((eciValue - 16383) / 254 % 254 + 1);
+                        _byteArray[codewordsUsed++] = (byte)((eciValue - 16383) % 254 + 1);
                     }
 
                     i++;
@@ -410,17 +410,17 @@ namespace EvteNix.DataMatrix
                 {
                     //Two digits in one codeword
                     int digitPair = 10 * (actualAsciiVal - 48) + fullText[i + 1] - 48 + 130;
-                    _byteArray[tempFormatID++] = (byte)digitPair;
+                    _byteArray[codewordsUsed++] = (byte)digitPair;
                     i++;
                 }
                 else if (actualAsciiVal >= 0 && actualAsciiVal <= 127)
                 {
-                    _byteArray[tempFormatID++] = (byte)(actualAsciiVal + 1);
+                    _byteArray[codewordsUsed++] = (byte)(actualAsciiVal + 1);
                 }
                 else if (actualAsciiVal >= 128 && actualAsciiVal <= 255)
                 {
-                    _byteArray[tempFormatID++] = 235;//Upper_shift
-                    _byteArray[tempFormatID++] = (byte)(actualAsciiVal + 1 - 128);
+                    _byteArray[codewordsUsed++] = 235;//Upper_shift
+                    _byteArray[codewordsUsed++] = (byte)(actualAsciiVal + 1 - 128);
                 }
                 else
                 {
@@ -464,9 +464,9 @@ namespace EvteNix.DataMatrix
                 }
             }
 
-            ActualSymbolDescUsed = DataMatrix.FindSmallestSymbolForDataCodewords(tempFormatID, _forcedSymbolDesc);
+            ActualSymbolDescUsed = DataMatrix.FindSmallestSymbolForDataCodewords(codewordsUsed, _forcedSymbolDesc);
 
-            _formatID = tempFormatID;
+            _codewordsUsed = codewordsUsed;
 
             return true;
         }
@@ -489,13 +489,13 @@ namespace EvteNix.DataMatrix
 
         private bool EncodeC40OrText(BarcodeData fullText, int startIndex, int lengthOfWholeText, DataMatrixEncoding encoding)
         {
-            int tempFormatID = _formatID;
+            int codewordsUsed = _codewordsUsed;
 
             //C40/Text switch mode
             if (encoding == DataMatrixEncoding.C40)
-                _byteArray[tempFormatID++] = (byte)230;
+                _byteArray[codewordsUsed++] = (byte)230;
             else if (encoding == DataMatrixEncoding.Text)
-                _byteArray[tempFormatID++] = (byte)239;
+                _byteArray[codewordsUsed++] = (byte)239;
 
             var characterValues = new List<int>();
 
@@ -541,15 +541,15 @@ namespace EvteNix.DataMatrix
 
             for (int i = 0; i < lengthOfText; i += 3)
             {
-                int remainingInSymbol = tempSymbolDesc.DataCodewords - tempFormatID;
+                int remainingInSymbol = tempSymbolDesc.DataCodewords - codewordsUsed;
                 int remainingInText = (lengthOfText - i);
 
                 if (remainingInSymbol >= 3 && remainingInText >= 3)
                 {
                     int toChangeInto16 = 1600 * characterValues[i] + 40 * characterValues[i + 1] + (characterValues[i + 2]) + 1;
 
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 / 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 % 256);
 
                     addUnlatchAtTheEnd = true;
 
@@ -560,8 +560,8 @@ namespace EvteNix.DataMatrix
                 {
                     int toChangeInto16 = 1600 * characterValues[i] + 40 * characterValues[i + 1] + 1;
 
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 / 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 % 256);
 
                     addUnlatchAtTheEnd = true;
 
@@ -587,21 +587,21 @@ namespace EvteNix.DataMatrix
 
                             useX40Pad = false;
 
-                            tempFormatID -= 2;
+                            codewordsUsed -= 2;
 
-                            _byteArray[tempFormatID++] = (byte)254;//Just switch back to ascii
+                            _byteArray[codewordsUsed++] = (byte)254;//Just switch back to ascii
 
-                            _byteArray[tempFormatID++] = (byte)235;//Upper_shift
-                            _byteArray[tempFormatID++] = (byte)(lastChar + 1 - 128);//lastChar is value 0-31
+                            _byteArray[codewordsUsed++] = (byte)235;//Upper_shift
+                            _byteArray[codewordsUsed++] = (byte)(lastChar + 1 - 128);//lastChar is value 0-31
                         }
                     }
                     
                     if(useX40Pad)
                     {
-                        _byteArray[tempFormatID++] = (byte)254;//Just switch back to ascii
+                        _byteArray[codewordsUsed++] = (byte)254;//Just switch back to ascii
                         if (lastChar > 127)
-                            _byteArray[tempFormatID++] = (byte)235;//Upper_shift
-                        _byteArray[tempFormatID++] = (byte)(lastChar % 128 + 1);
+                            _byteArray[codewordsUsed++] = (byte)235;//Upper_shift
+                        _byteArray[codewordsUsed++] = (byte)(lastChar % 128 + 1);
                     }
 
                     addUnlatchAtTheEnd = false;
@@ -615,8 +615,8 @@ namespace EvteNix.DataMatrix
                 {
                     int toChangeInto16 = 1600 * characterValues[i] + 40 * characterValues[i + 1] + (characterValues[i + 2]) + 1;
 
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 / 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 % 256);
 
                     addUnlatchAtTheEnd = false;
 
@@ -627,8 +627,8 @@ namespace EvteNix.DataMatrix
                 {
                     int toChangeInto16 = 1600 * characterValues[i] + 40 * characterValues[i + 1] + 1;
 
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 / 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 % 256);
 
                     addUnlatchAtTheEnd = false;
 
@@ -642,8 +642,8 @@ namespace EvteNix.DataMatrix
                     addUnlatchAtTheEnd = false;
                     if (lastChar >= 0 && lastChar <= 127)
                     {
-                        _byteArray[tempFormatID++] = (byte)254;//To ascii
-                        _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                        _byteArray[codewordsUsed++] = (byte)254;//To ascii
+                        _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
                         continue;
                     }
                 }
@@ -653,7 +653,7 @@ namespace EvteNix.DataMatrix
                     addUnlatchAtTheEnd = false;
                     if (lastChar >= 0 && lastChar <= 127)
                     {
-                        _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                        _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
                         continue;
                     }
                 }
@@ -661,7 +661,7 @@ namespace EvteNix.DataMatrix
                 //Every other conditions
 
                 tempSymbolDesc = DataMatrix.FindSmallestSymbolForDataCodewords(
-                    System.Math.Max(tempSymbolDesc.DataCodewords + 1, tempFormatID + remainingInText), tempSymbolDesc.IsSquare()
+                    System.Math.Max(tempSymbolDesc.DataCodewords + 1, codewordsUsed + remainingInText), tempSymbolDesc.IsSquare()
                 );
 
                 if (tempSymbolDesc == null)
@@ -682,9 +682,9 @@ namespace EvteNix.DataMatrix
 
             //Unlatch
             if (addUnlatchAtTheEnd)
-                _byteArray[tempFormatID++] = 254;
+                _byteArray[codewordsUsed++] = 254;
 
-            _formatID = tempFormatID;
+            _codewordsUsed = codewordsUsed;
 
             return true;
         }
@@ -818,10 +818,10 @@ namespace EvteNix.DataMatrix
 
         private bool EncodeAnsiX12(BarcodeData fullText, int startIndex, int lengthOfWholeText)
         {
-            int tempFormatID = _formatID;
+            int codewordsUsed = _codewordsUsed;
 
             //Switch mode
-            _byteArray[tempFormatID++] = (byte)238;
+            _byteArray[codewordsUsed++] = (byte)238;
 
 
             var characterValues = new int[lengthOfWholeText];
@@ -873,15 +873,15 @@ namespace EvteNix.DataMatrix
 
             for (int i = 0; i < lengthOfText; i += 3)
             {
-                int remainingInSymbol = tempSymbolDesc.DataCodewords - tempFormatID;
+                int remainingInSymbol = tempSymbolDesc.DataCodewords - codewordsUsed;
                 int remainingInText = (lengthOfText - i);
 
                 if (remainingInSymbol >= 3 && remainingInText >= 3)
                 {
                     int toChangeInto16 = 1600 * characterValues[i] + 40 * characterValues[i + 1] + (characterValues[i + 2]) + 1;
 
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 / 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 % 256);
 
                     addUnlatchAtTheEnd = true;
 
@@ -891,9 +891,9 @@ namespace EvteNix.DataMatrix
                 if (remainingInSymbol >= 3 && remainingInText == 2)
                 {
                     //switch to ascii
-                    _byteArray[tempFormatID++] = (byte)254;
-                    _byteArray[tempFormatID++] = (byte)(secondToLastChar + 1);
-                    _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                    _byteArray[codewordsUsed++] = (byte)254;
+                    _byteArray[codewordsUsed++] = (byte)(secondToLastChar + 1);
+                    _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
 
                     addUnlatchAtTheEnd = false;//This is already Unlatch
 
@@ -903,8 +903,8 @@ namespace EvteNix.DataMatrix
                 if (remainingInSymbol >= 3 && remainingInText == 1)
                 {
                     //Switch to ascii
-                    _byteArray[tempFormatID++] = (byte)254;
-                    _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                    _byteArray[codewordsUsed++] = (byte)254;
+                    _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
 
                     addUnlatchAtTheEnd = false;
 
@@ -915,8 +915,8 @@ namespace EvteNix.DataMatrix
                 {
                     int toChangeInto16 = 1600 * characterValues[i] + 40 * characterValues[i + 1] + (characterValues[i + 2]) + 1;
 
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 / 256);
-                    _byteArray[tempFormatID++] = (byte)(toChangeInto16 % 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 / 256);
+                    _byteArray[codewordsUsed++] = (byte)(toChangeInto16 % 256);
 
                     addUnlatchAtTheEnd = false;
 
@@ -925,11 +925,11 @@ namespace EvteNix.DataMatrix
 
                 if (remainingInSymbol == 2 && remainingInText == 1)
                 {
-                    _byteArray[tempFormatID++] = (byte)254;//To ascii
+                    _byteArray[codewordsUsed++] = (byte)254;//To ascii
 
                     if (lastChar >= 0 && lastChar <= 127)
                     {
-                        _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                        _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
                     }
 
                     addUnlatchAtTheEnd = false;
@@ -940,7 +940,7 @@ namespace EvteNix.DataMatrix
                 {
                     if (lastChar >= 0 && lastChar <= 127)
                     {
-                        _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                        _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
                     }
 
                     addUnlatchAtTheEnd = false;
@@ -950,7 +950,7 @@ namespace EvteNix.DataMatrix
                 //Every other conditions
 
                 tempSymbolDesc = DataMatrix.FindSmallestSymbolForDataCodewords(
-                    System.Math.Max(tempSymbolDesc.DataCodewords + 1, tempFormatID + remainingInText), tempSymbolDesc.IsSquare()
+                    System.Math.Max(tempSymbolDesc.DataCodewords + 1, codewordsUsed + remainingInText), tempSymbolDesc.IsSquare()
                 );
 
                 if (tempSymbolDesc == null)
@@ -971,23 +971,23 @@ namespace EvteNix.DataMatrix
 
             //Unlatch
             if (addUnlatchAtTheEnd)
-                _byteArray[tempFormatID++] = (byte)254;
+                _byteArray[codewordsUsed++] = (byte)254;
 
-            _formatID = tempFormatID;
+            _codewordsUsed = codewordsUsed;
 
             return true;
         }
 
         private bool EncodeByte(BarcodeData fullText, int startIndex, int lengthOfByteText, bool atLastGroup)
         {
-            int tempFormatID = _formatID;
+            int codewordsUsed = _codewordsUsed;
 
-            _byteArray[tempFormatID++] = (byte)231;
+            _byteArray[codewordsUsed++] = (byte)231;
 
-            _formatID++;
+            _codewordsUsed++;
 
             ActualSymbolDescUsed = DataMatrix.FindSmallestSymbolForDataCodewords(
-                tempFormatID + 1 + lengthOfByteText,
+                codewordsUsed + 1 + lengthOfByteText,
                 _forcedSymbolDesc
             );
 
@@ -1002,20 +1002,20 @@ namespace EvteNix.DataMatrix
             }
 
             //Exact amount of data codewords is used
-            if (atLastGroup && (tempFormatID + 1 + lengthOfByteText == ActualSymbolDescUsed.DataCodewords))
+            if (atLastGroup && (codewordsUsed + 1 + lengthOfByteText == ActualSymbolDescUsed.DataCodewords))
             {
-                _byteArray[tempFormatID++] = State255Randomize(0, ++_formatID);
+                _byteArray[codewordsUsed++] = State255Randomize(0, ++_codewordsUsed);
             }
             //Less than 250
             else if (lengthOfByteText < 250)
             {
-                _byteArray[tempFormatID++] = State255Randomize(lengthOfByteText, ++_formatID);
+                _byteArray[codewordsUsed++] = State255Randomize(lengthOfByteText, ++_codewordsUsed);
             }
             //Greater than 250
             else
             {
-                _byteArray[tempFormatID++] = State255Randomize(lengthOfByteText / 250 + 249, ++_formatID);
-                _byteArray[tempFormatID++] = State255Randomize(lengthOfByteText % 250, ++_formatID);
+                _byteArray[codewordsUsed++] = State255Randomize(lengthOfByteText / 250 + 249, ++_codewordsUsed);
+                _byteArray[codewordsUsed++] = State255Randomize(lengthOfByteText % 250, ++_codewordsUsed);
             }
 
             for (int i = 0; i < lengthOfByteText; i++)
@@ -1035,7 +1035,7 @@ namespace EvteNix.DataMatrix
                 }
 
                 //No need to put unlatch code since byte is always at the end
-                _byteArray[tempFormatID++] = State255Randomize(asciiVal, ++_formatID);
+                _byteArray[codewordsUsed++] = State255Randomize(asciiVal, ++_codewordsUsed);
             }
 
             return true;
@@ -1061,9 +1061,9 @@ namespace EvteNix.DataMatrix
 
         private bool EncodeEdifact(BarcodeData fullText, int startIndex, int lengthOfWholeText, bool atLastGroup)
         {
-            int tempFormatID = _formatID;
+            int codewordsUsed = _codewordsUsed;
             //Switch mode
-            _byteArray[tempFormatID++] = (byte)240;
+            _byteArray[codewordsUsed++] = (byte)240;
 
             var characterValues = new int[lengthOfWholeText];
             int lengthArrayCount = 0;
@@ -1102,7 +1102,7 @@ namespace EvteNix.DataMatrix
 
             for (int i = 0; i < lengthArrayCount; i += 4)
             {
-                int remainingInSymbol = tempSymbolDesc.DataCodewords - tempFormatID;
+                int remainingInSymbol = tempSymbolDesc.DataCodewords - codewordsUsed;
                 int remainingInText = (lengthArrayCount - i);
 
                 if (remainingInSymbol >= 3 && remainingInText >= 4)
@@ -1114,13 +1114,13 @@ namespace EvteNix.DataMatrix
                     int p2 = (buildFrom24Bits & 0x00FF00) >> 8;
                     int p3 = buildFrom24Bits & 0x0000FF;
 
-                    _byteArray[tempFormatID++] = (byte)p1;
-                    _byteArray[tempFormatID++] = (byte)p2;
-                    _byteArray[tempFormatID++] = (byte)p3;
+                    _byteArray[codewordsUsed++] = (byte)p1;
+                    _byteArray[codewordsUsed++] = (byte)p2;
+                    _byteArray[codewordsUsed++] = (byte)p3;
 
                     if (remainingInText == 4 && (!(atLastGroup && remainingInSymbol >= 4) || remainingInSymbol > 6))//We should put unlatch char if not using full space or the final part of grouping
                     {
-                        _byteArray[tempFormatID++] = 31 << 2;
+                        _byteArray[codewordsUsed++] = 31 << 2;
                     }
 
                     continue;
@@ -1136,9 +1136,9 @@ namespace EvteNix.DataMatrix
                     int p2 = (buildFrom24Bits & 0x00FF00) >> 8;
                     int p3 = buildFrom24Bits & 0x0000FF;
 
-                    _byteArray[tempFormatID++] = (byte)p1;
-                    _byteArray[tempFormatID++] = (byte)p2;
-                    _byteArray[tempFormatID++] = (byte)p3;
+                    _byteArray[codewordsUsed++] = (byte)p1;
+                    _byteArray[codewordsUsed++] = (byte)p2;
+                    _byteArray[codewordsUsed++] = (byte)p3;
 
                     continue;
                 }
@@ -1152,9 +1152,9 @@ namespace EvteNix.DataMatrix
                     int p2 = (buildFrom24Bits & 0x00FF00) >> 8;
                     int p3 = buildFrom24Bits & 0x0000FF;
 
-                    _byteArray[tempFormatID++] = (byte)p1;
-                    _byteArray[tempFormatID++] = (byte)p2;
-                    _byteArray[tempFormatID++] = (byte)p3;
+                    _byteArray[codewordsUsed++] = (byte)p1;
+                    _byteArray[codewordsUsed++] = (byte)p2;
+                    _byteArray[codewordsUsed++] = (byte)p3;
 
                     continue;
                 }
@@ -1166,27 +1166,27 @@ namespace EvteNix.DataMatrix
                     int p1 = (buildFrom24Bits & 0xFF0000) >> 16;
                     int p2 = (buildFrom24Bits & 0x00FF00) >> 8;
 
-                    _byteArray[tempFormatID++] = (byte)p1;
-                    _byteArray[tempFormatID++] = (byte)p2;
+                    _byteArray[codewordsUsed++] = (byte)p1;
+                    _byteArray[codewordsUsed++] = (byte)p2;
 
 
                     continue;
                 }
 
-                if(tempFormatID > 1 && remainingInSymbol == 2 && remainingInText == 2)
+                if(codewordsUsed > 1 && remainingInSymbol == 2 && remainingInText == 2)
                 {
-                    _byteArray[tempFormatID++] = (byte)(secondToLastChar + 1);
-                    _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                    _byteArray[codewordsUsed++] = (byte)(secondToLastChar + 1);
+                    _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
 
 
                     continue;                
                 }
 
                 //2 remaining characters in symbol and 1 character in text
-                if(tempFormatID > 1 && remainingInSymbol == 2 && remainingInText == 1)
+                if(codewordsUsed > 1 && remainingInSymbol == 2 && remainingInText == 1)
                 {
                     if (MyExtensions.IsLowerAscii(lastChar))
-                        _byteArray[tempFormatID++] = (byte)(lastChar + 1);
+                        _byteArray[codewordsUsed++] = (byte)(lastChar + 1);
 
                     continue;
                 }
@@ -1213,7 +1213,7 @@ namespace EvteNix.DataMatrix
 
             ActualSymbolDescUsed = tempSymbolDesc;
 
-            _formatID = tempFormatID;
+            _codewordsUsed = codewordsUsed;
 
             return true;
         }
