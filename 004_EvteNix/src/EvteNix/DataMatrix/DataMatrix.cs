@@ -74,30 +74,29 @@ namespace EvteNix.DataMatrix
         }
         #endregion
 
-        #region processingmethodss
-        public String Encode( String stginToConvert )
+        #region processing methods
+        public String Encode( String data )
         {
             Error.SetNone();
-            if (String.IsNullOrEmpty(stginToConvert))
+            if (String.IsNullOrEmpty(data))
             {
                 Error = new ErrorInfo() { ErrorNumber = 1, ErrorDescription = RR.a40 };
                 Valid = false;
                 return RR.a41;
             }
-            if (!AllowSpecialChars) stginToConvert = stginToConvert.Replace( RR.a42 , RR.a43 );
+            if (!AllowSpecialChars) data = data.Replace( RR.a42 , RR.a43 );
             if (IsGs1)
             {
-                stginToConvert = Gs1128.GetAsCode128InputString(stginToConvert);
-                if (String.IsNullOrEmpty(stginToConvert)) { Error = new ErrorInfo() { ErrorNumber = 2, ErrorDescription = RR.a44 }; Valid = false; return RR.a45; }
-                Boolean gs1 = true;
-                stginToConvert += stginToConvert.Contains( RR.a46 ) ? RR.a47 : RR.a48; 
+                data = Gs1128.GetAsCode128InputString(data);
+                if (String.IsNullOrEmpty(data)) { Error = new ErrorInfo() { ErrorNumber = 2, ErrorDescription = RR.a44 }; Valid = false; return RR.a45; }
+                data += data.Contains( RR.a46 ) ? RR.a47 : RR.a48; 
                 barcodeData = new BarcodeData(BarcodeData.Symbology.ECC200DataMatrix) {CharacterOutputEncoding = CharacterEncoding};                               
-                barcodeData.Set(stginToConvert, gs1);
+                barcodeData.Set(data, true);
             }
             else
             {
                 barcodeData = new BarcodeData(BarcodeData.Symbology.ECC200DataMatrix) { CharacterOutputEncoding = CharacterEncoding };
-                barcodeData.Set(stginToConvert + RR.a49 , true);
+                barcodeData.Set(data + RR.a49 , true);
             }
             Valid = CheckValid();
             BitArray dotArr = BuildPattern();
@@ -109,8 +108,7 @@ namespace EvteNix.DataMatrix
         {
             SymbolDesc sd = AllSymbolDescriptions[MinimumSize];
             SymbolDesc actualSymbolDescUsed;
-            Boolean valid = EncodeBarcode( barcodeData , out  BitArray dotArray, sd, out  actualSymbolDescUsed);
-            if (!valid) return null;
+            if (!EncodeBarcode( barcodeData , out  BitArray dotArray, sd, out  actualSymbolDescUsed)) return null;
             DataMatrixVersionUsed = actualSymbolDescUsed.Size;
 
             return dotArray;
@@ -249,7 +247,7 @@ namespace EvteNix.DataMatrix
         {
             Int32 fullWidth = BarcodeDescription.SymbolSizeCols + (QuietZoneWidth * 2) + (BorderWidth * 2);
             Int32 fullHeight = BarcodeDescription.SymbolSizeRows + (QuietZoneWidth * 2) + (BorderWidth * 2);
-            var resultStringBuiler = new StringBuilder();
+            var resultStringBuilder = new StringBuilder();
             for (Int32 theRow = 0; theRow < fullHeight; theRow += 2)
             {
                 for (Int32 theCol = 0; theCol < fullWidth; theCol += 2)
@@ -257,22 +255,22 @@ namespace EvteNix.DataMatrix
                     BitVector32 bitsBmp = new BitVector32 
                     {
                         [8] = dotArray[theRow * fullWidth + theCol],
-                        [4] = ((theCol + 1) < fullWidth) && (dotArray[theRow * fullWidth + theCol + 1]) == true,
-                        [2] = ((theRow + 1) < fullHeight) && ((dotArray[(theRow + 1) * fullWidth + theCol])) == true,
-                        [1] = ((theRow + 1) < fullHeight) && ((theCol + 1) < fullWidth) && ((dotArray[(theRow + 1) * fullWidth + theCol + 1])) == true
+                        [4] = ((theCol + 1) < fullWidth) && (dotArray[theRow * fullWidth + theCol + 1]),
+                        [2] = ((theRow + 1) < fullHeight) && ((dotArray[(theRow + 1) * fullWidth + theCol])),
+                        [1] = ((theRow + 1) < fullHeight) && ((theCol + 1) < fullWidth) && ((dotArray[(theRow + 1) * fullWidth + theCol + 1]))
                     };
-                    resultStringBuiler.Append(RR.a51[bitsBmp.Data]);
-                    if (((theCol + 2) >= fullWidth) && ((theRow + 2) < fullHeight)) resultStringBuiler.Append(LineTerminator); //Assume every dm line will be returned
+                    resultStringBuilder.Append(RR.a51[bitsBmp.Data]);
+                    if (((theCol + 2) >= fullWidth) && ((theRow + 2) < fullHeight)) resultStringBuilder.Append(LineTerminator); //Assume every dm line will be returned
                 }
             }
-            return resultStringBuiler.ToString();
+            return resultStringBuilder.ToString();
         }
 
         private string EncodeIntoFontSixBit(BitArray dotArray)
         {
             Int32 fullWidth = BarcodeDescription.SymbolSizeCols + (QuietZoneWidth * 2) + (BorderWidth * 2);
             Int32 fullHeight = BarcodeDescription.SymbolSizeRows + (QuietZoneWidth * 2) + (BorderWidth * 2);
-            StringBuilder resultStringBuiler = new StringBuilder();
+            StringBuilder resultStringBuilder = new StringBuilder();
             for (Int32 theRow = 0; theRow < fullHeight; theRow += 3)
             {
                 for (Int32 theCol = 0; theCol < fullWidth; theCol += 2)
@@ -280,17 +278,17 @@ namespace EvteNix.DataMatrix
                     BitVector32 bitsBmp = new BitVector32
                     {
                         [32] = dotArray[theRow * fullWidth + theCol],
-                        [16] = (theCol + 1) < (fullWidth) && (dotArray[theRow * fullWidth + theCol + 1]) == true,
-                        [8] = (theRow + 1) < (fullHeight) && (dotArray[(theRow + 1) * fullWidth + theCol]) == true,
-                        [4] = (theRow + 1) < (fullHeight) && (theCol + 1) < (fullWidth) && (dotArray[(theRow + 1) * fullWidth + theCol + 1]) == true,
-                        [2] = (theRow + 2) < (fullHeight) && (dotArray[(theRow + 2) * fullWidth + theCol]) == true,
-                        [1] = (theRow + 2) < (fullHeight) && (theCol + 1) < (fullWidth) && (dotArray[(theRow + 2) * fullWidth + theCol + 1]) == true
+                        [16] = (theCol + 1) < (fullWidth) && (dotArray[theRow * fullWidth + theCol + 1]),
+                        [8] = (theRow + 1) < (fullHeight) && (dotArray[(theRow + 1) * fullWidth + theCol]),
+                        [4] = (theRow + 1) < (fullHeight) && (theCol + 1) < (fullWidth) && (dotArray[(theRow + 1) * fullWidth + theCol + 1]),
+                        [2] = (theRow + 2) < (fullHeight) && (dotArray[(theRow + 2) * fullWidth + theCol]),
+                        [1] = (theRow + 2) < (fullHeight) && (theCol + 1) < (fullWidth) && (dotArray[(theRow + 2) * fullWidth + theCol + 1])
                     };
-                    resultStringBuiler.Append(RR.a52[bitsBmp.Data]);
-                    if (((theCol + 2) >= fullWidth) && ((theRow + 3) < fullHeight)) resultStringBuiler.Append(LineTerminator); //Assume every dm line will be returned
+                    resultStringBuilder.Append(RR.a52[bitsBmp.Data]);
+                    if (((theCol + 2) >= fullWidth) && ((theRow + 3) < fullHeight)) resultStringBuilder.Append(LineTerminator); //Assume every dm line will be returned
                 }
             }
-            return resultStringBuiler.ToString();
+            return resultStringBuilder.ToString();
         }
         #endregion
 

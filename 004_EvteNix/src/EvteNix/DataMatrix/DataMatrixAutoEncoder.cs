@@ -22,26 +22,26 @@ namespace EvteNix.DataMatrix
 
         public ErrorInfo Error { get; set; } = new ErrorInfo();
 
-        public DataMatrixAutoEncoder ( BarcodeData input, int i )
+        public DataMatrixAutoEncoder ( BarcodeData input, int startPosition )
         {
             _input = input;
-            _position = i;
+            _position = startPosition;
         }
 
-        private void AddEncodingWithLength ( DataMatrixEncoding aes, int count )
+        private void AddEncodingWithLength ( DataMatrixEncoding encoding, int count )
         {
             if ( count <= 0 ) return;
             var createNewItem = true;
             if ( _encodings.Count > 0 ) {
                 var lastItem = _encodings[ _encodings.Count - 1 ];
-                if ( lastItem.Encoding == aes ) {
+                if ( lastItem.Encoding == encoding ) {
                     lastItem.CountOfCharacters += count;
                     createNewItem = false;
                 }
             }
             if ( createNewItem ) {
                 _encodings.Add( new EncWithLength {
-                    Encoding = aes,
+                    Encoding = encoding,
                     CountOfCharacters = count
                 } );
             }

@@ -126,16 +126,16 @@ namespace EvteNix.DataMatrix
             if ( _matrix[ _matrixRows * _matrixCols - 1 ] == 0 ) _matrix[ _matrixRows * _matrixCols - 1 ] = _matrix[ _matrixRows * _matrixCols - _matrixCols - 2 ] = 1;
         }
 
-        public void FillDotArray ( out BitArray barr, byte[] input )
+        public void FillDotArray ( out BitArray dotArray, byte[] codewords )
         {
             Ecc200();
 
             var places = new bool[ _matrixCols * _matrixRows ];
-            places[ (int)( _matrixCols * _matrixRows - 1 ) ] = true;
-            places[ (int)( _matrixCols * ( _matrixRows - 1 ) - 2 ) ] = true;
+            places[ _matrixCols * _matrixRows - 1 ] = true;
+            places[ _matrixCols * ( _matrixRows - 1 ) - 2 ] = true;
 
             for ( var i = 0; i < _symDesc.DataCodewords + _symDesc.ErrorCodewords; i++ ) {
-                var code = input[ i ];
+                var code = codewords[ i ];
                 for ( int mask = 128, module = 1; mask >= 1; mask /= 2, module++ ) {
                     /* Set dot when corresponding bit is one */
                     var isBlack = ( code & mask ) != 0;
@@ -152,34 +152,34 @@ namespace EvteNix.DataMatrix
                             }
                         }
                     }
-                    places[ (int)( _matrixCols * row + col ) ] = isBlack;
+                    places[ _matrixCols * row + col ] = isBlack;
                 }
             }
 
-            barr = new BitArray( _symDesc.SymbolSizeCols * _symDesc.SymbolSizeRows );
+            dotArray = new BitArray( _symDesc.SymbolSizeCols * _symDesc.SymbolSizeRows );
 
-            var symbolRowHeight = _symDesc.DataRegionSizeRows;
-            var symbolColWidth = _symDesc.DataRegionSizeCols;
+            var regionRows = _symDesc.DataRegionSizeRows;
+            var regionCols = _symDesc.DataRegionSizeCols;
 
             var iter = 0;
             for ( var symRow = 0; symRow < _symDesc.SymbolSizeRows; symRow++ ) {
-                if ( symRow % ( symbolRowHeight + 2 ) == 0 ) {
+                if ( symRow % ( regionRows + 2 ) == 0 ) {
                     for ( var symCol = 0; symCol < _symDesc.SymbolSizeCols; symCol++ ) {
-                        if ( symCol % 2 == 0 ) barr[ (int)( symRow * _symDesc.SymbolSizeCols + symCol ) ] = true;
+                        if ( symCol % 2 == 0 ) dotArray[ symRow * _symDesc.SymbolSizeCols + symCol ] = true;
                     }
-                } else if ( symRow % ( symbolRowHeight + 2 ) == symbolRowHeight + 1 ) {
+                } else if ( symRow % ( regionRows + 2 ) == regionRows + 1 ) {
                     for ( var symCol = 0; symCol < _symDesc.SymbolSizeCols; symCol++ ) {
-                        barr[ (int)( symRow * _symDesc.SymbolSizeCols + symCol ) ] = true;
+                        dotArray[ symRow * _symDesc.SymbolSizeCols + symCol ] = true;
                     }
                 } else {
                     for ( var symCol = 0; symCol < _symDesc.SymbolSizeCols; symCol++ ) {
-                        var symPosition = (int)( symRow * _symDesc.SymbolSizeCols + symCol );
-                        if ( symCol % ( symbolColWidth + 2 ) == 0 ) {
-                            barr[ symPosition ] = true;
-                        } else if ( symCol % ( symbolColWidth + 2 ) == symbolColWidth + 1 ) {
-                            if ( symRow % 2 != 0 ) barr[ symPosition ] = true;
+                        var symPosition = symRow * _symDesc.SymbolSizeCols + symCol;
+                        if ( symCol % ( regionCols + 2 ) == 0 ) {
+                            dotArray[ symPosition ] = true;
+                        } else if ( symCol % ( regionCols + 2 ) == regionCols + 1 ) {
+                            if ( symRow % 2 != 0 ) dotArray[ symPosition ] = true;
                         } else {
-                            barr[ symPosition ] = places[ (int)( iter++ ) ];
+                            dotArray[ symPosition ] = places[ iter++ ];
                         }
                     }
                 }
