@@ -59,8 +59,7 @@ namespace EvteNix.QrCode
       _qrCode.BorderWidth = borderWidth;
       _qrCode.CharacterOutputEncoding = !String.IsNullOrEmpty(characterOutputEncoding) ? Encoding.GetEncoding(characterOutputEncoding) : null;
       _qrCode.LineTerminator = lineTerminator;
-      string encodedText = _qrCode.Encode(strBarcode);
-      return encodedText;
+      return _qrCode.Encode(strBarcode);
     }
 
     /// <summary>
@@ -128,7 +127,7 @@ namespace EvteNix.QrCode
       if (String.IsNullOrEmpty(characterInputEncoding))
       {
         foreach (byte bCode in inputBytes)
-          strBarcode += "^" + ((int)bCode).ToString().PadLeft(3, '0');
+          strBarcode += "^" + bCode.ToString().PadLeft(3, '0');
         // ignore characterOutputEncoding.
         return this.Encode(strBarcode,
           symbolSize, errorCorrectionLevel, allowSpecialChars, fnc1Mode,
@@ -229,9 +228,7 @@ namespace EvteNix.QrCode
       try
       {
         var encodingOut = Encoding.GetEncoding(encoding);
-        var bytes = encodingOut.GetBytes(fromText);
-
-        return bytes;
+        return encodingOut.GetBytes(fromText);
       }
       catch (Exception)
       {
