@@ -18,11 +18,11 @@ namespace EvteNix
         public const int NonStandardBarcodePadCharacter = 1004;
         public const int NonStandardNewLine = 1005;
 
-        public const int MacroChar05 = 2001;
-        public const int MacroChar06 = 2002;
-        public const int ReadProgramChar1K = 2003;
-        public const int MacroChar05FrenchVersion = 2005;
-        public const int MacroChar06FrenchVersion = 2006;
+        public const int EciMarker = 2001;
+        public const int StructuredAppendMarker = 2002;
+        public const int ReaderProgrammingMarker = 2003;
+        public const int Macro05Marker = 2005;
+        public const int Macro06Marker = 2006;
 
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -174,27 +174,27 @@ namespace EvteNix
             List<int> theInts = new List<int>();
             ContainsEci = ContainsStructuredAppend = ContainsMacroChar = ContainsReaderProgrammingChar = false;
 
-            string outValSpecialCharPattern;
+            string specialCharPattern;
             switch (_symbology)
             {
                 case Symbology.Gs1128:
-                    outValSpecialCharPattern = ConstStringsManager.GetConstString("", 59333);
+                    specialCharPattern = ConstStringsManager.GetConstString("", 59333);
                     break;
                 case Symbology.Pdf417:
-                    outValSpecialCharPattern = ConstStringsManager.GetConstString("", 62270);
+                    specialCharPattern = ConstStringsManager.GetConstString("", 62270);
                     break;
                 case Symbology.QrCode:
-                    outValSpecialCharPattern = ConstStringsManager.GetConstString("", 61832);
+                    specialCharPattern = ConstStringsManager.GetConstString("", 61832);
                     break;
                 case Symbology.AztecCode:
-                    outValSpecialCharPattern = ConstStringsManager.GetConstString("", 60471);
+                    specialCharPattern = ConstStringsManager.GetConstString("", 60471);
                     break;
                 default:
-                    outValSpecialCharPattern = ConstStringsManager.GetConstString("", 59898);
+                    specialCharPattern = ConstStringsManager.GetConstString("", 59898);
                     break;
             }
 
-            MatchCollection mc = Regex.Matches(textToProcess, outValSpecialCharPattern, RegexOptions.IgnoreCase);
+            MatchCollection mc = Regex.Matches(textToProcess, specialCharPattern, RegexOptions.IgnoreCase);
             foreach (Match match in mc)
             {
                 if (string.IsNullOrEmpty(match.Value))
@@ -204,43 +204,43 @@ namespace EvteNix
 
                 if (match.Value.StartsWith(ConstStringsManager.GetConstString("", 57572), true, CultureInfo.InvariantCulture))
                 {
-                    if (int.TryParse(match.Value.Substring(2, 6), out int outValECI))
+                    if (int.TryParse(match.Value.Substring(2, 6), out int eci))
                     {
-                        theInts.Add(MacroChar05);
-                        theInts.Add(outValECI);
+                        theInts.Add(EciMarker);
+                        theInts.Add(eci);
                         ContainsEci = true;
                     }
                 }
                 else if (match.Value.StartsWith(ConstStringsManager.GetConstString("", 59248), true, CultureInfo.InvariantCulture))
                 {
                     ContainsStructuredAppend = true;
-                    theInts.Add(MacroChar06);
-                    if (int.TryParse(match.Value.Substring(2, 2), out int outValFileIndex))
+                    theInts.Add(StructuredAppendMarker);
+                    if (int.TryParse(match.Value.Substring(2, 2), out int fileIndex))
                     {
-                        theInts.Add(outValFileIndex);
+                        theInts.Add(fileIndex);
                     }
-                    if (int.TryParse(match.Value.Substring(4, 2), out int outValFileCount))
+                    if (int.TryParse(match.Value.Substring(4, 2), out int fileCount))
                     {
-                        theInts.Add(outValFileCount);
+                        theInts.Add(fileCount);
                     }
-                    if (int.TryParse(match.Value.Substring(6, 5), out int outValFileID))
+                    if (int.TryParse(match.Value.Substring(6, 5), out int fileId))
                     {
-                        theInts.Add(outValFileID);
+                        theInts.Add(fileId);
                     }
                 }
                 else if (match.Value.Equals(ConstStringsManager.GetConstString("", 61666), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    theInts.Add(MacroChar05FrenchVersion);
+                    theInts.Add(Macro05Marker);
                     ContainsMacroChar = true;
                 }
                 else if (match.Value.Equals(ConstStringsManager.GetConstString("", 61717), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    theInts.Add(MacroChar06FrenchVersion);
+                    theInts.Add(Macro06Marker);
                     ContainsMacroChar = true;
                 }
                 else if (match.Value.Equals(ConstStringsManager.GetConstString("", 60197), StringComparison.InvariantCultureIgnoreCase))
                 {
-                    theInts.Add(ReadProgramChar1K);
+                    theInts.Add(ReaderProgrammingMarker);
                     ContainsReaderProgrammingChar = true;
                 }
                 else
@@ -284,7 +284,7 @@ namespace EvteNix
 
             if (specialChar == ConstStringsManager.GetConstString("", 58143) || specialChar == ConstStringsManager.GetConstString("", 58063))
             {
-                theInts.Add((int)'^');
+                theInts.Add('^');
                 return;
             }
             if (specialChar == ConstStringsManager.GetConstString("", 58026) || specialChar == ConstStringsManager.GetConstString("", 60453))
@@ -308,10 +308,10 @@ namespace EvteNix
                 return;
             }
 
-            if (!int.TryParse(specialChar.Substring(1, 3), out int outValInt))
+            if (!int.TryParse(specialChar.Substring(1, 3), out int unicodeValue))
                 theInts.Add(-1);
             else
-                theInts.Add(outValInt); // Unicode character code.
+                theInts.Add(unicodeValue); // Unicode character code.
         }
     }
 }

@@ -211,14 +211,13 @@ namespace EvteNix.Pdf417
             }
 
             // compress into codewords using high level auto algorithm
-            var codewords = new List<int>() ;
-            codewords = HighLevelAuto(bd);
+            var codewords = HighLevelAuto(bd);
 
             // select the number of data columns
             int numdatacols = DataColumns;          // start with the column level specified by the user
-            int minom = CalculateMinimumColumns(codewords, ErrorCorrectionLevel);         // find the minimum # of columns
-            if (minom > numdatacols) numdatacols = minom;         // if the min is greater than #cols specified by the user then use the min
-            if (minom > 30)
+            int minimumColumns = CalculateMinimumColumns(codewords, ErrorCorrectionLevel);         // find the minimum # of columns
+            if (minimumColumns > numdatacols) numdatacols = minimumColumns;         // if the min is greater than #cols specified by the user then use the min
+            if (minimumColumns > 30)
             {
                 Error = new ErrorInfo() { ErrorNumber = 2, ErrorDescription = "Data is too huge to fit insid" };
                 Valid = false;
@@ -274,8 +273,8 @@ namespace EvteNix.Pdf417
 
         private int CalculateMinimumColumns(List<int> codewords, int level)
         {
-            int numberec = Patterns.ErrCorrWordsPerLevel[level];
-            int l = codewords.Count + 1 + numberec;
+            int errorCorrectionCodewords = Patterns.ErrCorrWordsPerLevel[level];
+            int l = codewords.Count + 1 + errorCorrectionCodewords;
             int n = l / 90;
             if (l % 90 != 0) n++;
 
@@ -284,8 +283,8 @@ namespace EvteNix.Pdf417
 
         private void AddPadCodewords(List<int> codewords, int errorCorrectionLevel, int dataColumns)
         {
-            int numberec = Patterns.ErrCorrWordsPerLevel[errorCorrectionLevel];
-            int l = codewords.Count + 1 + numberec;
+            int errorCorrectionCodewords = Patterns.ErrCorrWordsPerLevel[errorCorrectionLevel];
+            int l = codewords.Count + 1 + errorCorrectionCodewords;
             int n = l / dataColumns;
             int p = l % dataColumns;
 
@@ -293,8 +292,8 @@ namespace EvteNix.Pdf417
             {
                 if (n < 3) n = 3;
                 else n += 1;
-                int NP = (n * dataColumns) - l;
-                for (int i = 0; i < NP; i++)
+                int padCount = (n * dataColumns) - l;
+                for (int i = 0; i < padCount; i++)
                     codewords.Add(900);
             }
 
@@ -368,7 +367,7 @@ namespace EvteNix.Pdf417
 
             int pos = 0;
             AsciiSubmode submode = AsciiSubmode.Alpha;
-            if (bd.TheInts[0] == 2003)          // utf flag
+            if (bd.TheInts[0] == BarcodeData.ReaderProgrammingMarker)          // reader initialisation
             {
                 result.Add(921);
                 pos++;
@@ -408,7 +407,7 @@ namespace EvteNix.Pdf417
                 // try to encode in byte compaction mode
                 int numconsecbytes = CountConsecutiveBytes(bd, pos, out bool conlatch);
 
-                if (numconsecbytes == 0 && conlatch == true)
+                if (numconsecbytes == 0 && conlatch)
                     numconsecbytes = numconsectext;
 
                 // special case: alone byte
@@ -496,7 +495,7 @@ namespace EvteNix.Pdf417
                 {
                     count++;
                 }
-                else if (oneint == 2001)
+                else if (oneint == BarcodeData.EciMarker)
                 {
                     hasutf = true;
                     count += 2;
@@ -582,12 +581,12 @@ namespace EvteNix.Pdf417
                 int onechar = inputintarray.TheInts[w];
 
                 // if utf char, encode in "eci UTF-8" mode
-                if (onechar == 2001)        // utf character
+                if (onechar == BarcodeData.EciMarker)        // utf character
                 {                        // if the last word written is an even number, we need to insert a dummy
 
                     if (wordarray.Count % 2 == 0)    // before the eci character
                     {
-                        wordarray.Add(2001);
+                        wordarray.Add(BarcodeData.EciMarker);
                         w++;
                         wordarray.Add(inputintarray.TheInts[w]);
                         submode = AsciiSubmode.Alpha;
@@ -595,7 +594,7 @@ namespace EvteNix.Pdf417
                     else
                     {
                         wordarray.Add(29);
-                        wordarray.Add(2001);
+                        wordarray.Add(BarcodeData.EciMarker);
                         w++;
                         wordarray.Add(inputintarray.TheInts[w]);
                         submode = AsciiSubmode.Alpha;
@@ -616,18 +615,18 @@ namespace EvteNix.Pdf417
                         else if ((found = GetAsciiLowercase(onechar)) >= 0)
                         {                                          // look in lower submode
                             submode = AsciiSubmode.Lower;
-                            wordarray.Add(27);
+                            wordarray.Add(AlphaToLowerLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiMixed(onechar)) >= 0)
                         {
                             submode = AsciiSubmode.Mixed;
-                            wordarray.Add(28);
+                            wordarray.Add(AlphaToMixedLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiPunctuation(onechar)) >= 0)
                         {
-                            wordarray.Add(29);
+                            wordarray.Add(AlphaToPunctShift);
                             wordarray.Add(found);
                         }
                         else
@@ -642,18 +641,18 @@ namespace EvteNix.Pdf417
                         }
                         else if ((found = GetAsciiUppercase(onechar)) >= 0)
                         {                                         // look in main submode
-                            wordarray.Add(27);
+                            wordarray.Add(LowerToAlphaShift);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiMixed(onechar)) >= 0)
                         {
                             submode = AsciiSubmode.Mixed;
-                            wordarray.Add(28);
+                            wordarray.Add(LowerToMixedLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiPunctuation(onechar)) >= 0)
                         {
-                            wordarray.Add(29);
+                            wordarray.Add(LowerToPunctShift);
                             wordarray.Add(found);
                         }
                         else
@@ -669,13 +668,13 @@ namespace EvteNix.Pdf417
                         else if ((found = GetAsciiUppercase(onechar)) >= 0)
                         {                                         // look in main submode
                             submode = AsciiSubmode.Alpha;
-                            wordarray.Add(28);
+                            wordarray.Add(MixedToAlphaLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiLowercase(onechar)) >= 0)
                         {                                          // look in lower submode
                             submode = AsciiSubmode.Lower;
-                            wordarray.Add(27);
+                            wordarray.Add(MixedToLowerLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiPunctuation(onechar)) >= 0)
@@ -685,12 +684,12 @@ namespace EvteNix.Pdf417
                             if (numpunct >= 4)
                             {
                                 submode = AsciiSubmode.Punct;
-                                wordarray.Add(25);
+                                wordarray.Add(MixedToPunctLatch);
                                 wordarray.Add(found);
                             }
                             else
                             {
-                                wordarray.Add(29);
+                                wordarray.Add(MixedToPunctShift);
                                 wordarray.Add(found);
                             }
                         }
@@ -708,21 +707,21 @@ namespace EvteNix.Pdf417
                         else if ((found = GetAsciiUppercase(onechar)) >= 0)
                         {                                         // look in main submode
                             submode = AsciiSubmode.Alpha;
-                            wordarray.Add(29);
+                            wordarray.Add(PunctToAlphaLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiLowercase(onechar)) >= 0)
                         {                                          // look in lower submode
                             submode = AsciiSubmode.Lower;
-                            wordarray.Add(29);
-                            wordarray.Add(27);
+                            wordarray.Add(PunctToAlphaLatch);
+                            wordarray.Add(AlphaToLowerLatch);
                             wordarray.Add(found);
                         }
                         else if ((found = GetAsciiMixed(onechar)) >= 0)
                         {
                             submode = AsciiSubmode.Mixed;
-                            wordarray.Add(29);
-                            wordarray.Add(28);
+                            wordarray.Add(PunctToAlphaLatch);
+                            wordarray.Add(AlphaToMixedLatch);
                             wordarray.Add(found);
                         }
                         else
@@ -744,22 +743,19 @@ namespace EvteNix.Pdf417
                 if (i + 1 < wordarray.Count)
                 {
                     int digit2 = wordarray[i + 1];
-                    if (digit1 == 2001)
+                    if (digit1 == BarcodeData.EciMarker)
                     {
-                        var templist = CreateEci(digit2);
-                        codewords.AddRange(templist);
+                        codewords.AddRange(CreateEci(digit2));
                         codewords.Add(900);         // latch back to text compaction after the ECI
                     }
                     else
                     {
-                        int tempword = 30 * digit1 + digit2;
-                        codewords.Add(tempword);
+                        codewords.Add(30 * digit1 + digit2);
                     }
                 }
                 else
                 {
-                    int tempword = 30 * digit1 + 29;
-                    codewords.Add(tempword);
+                    codewords.Add(30 * digit1 + 29);
 
                     if (submode == AsciiSubmode.Punct) submode = AsciiSubmode.Alpha;
                 }
@@ -851,7 +847,7 @@ namespace EvteNix.Pdf417
                              '8',
                              '9',                         
                              '&',                         
-                             (char)13, //CR                     
+                             '\r', //CR                     
                              '\t',//TAB                         
                              ',',                         
                              ':',                         
@@ -866,7 +862,7 @@ namespace EvteNix.Pdf417
                              '=',                         
                              '^',
                              PunctLatch,
-                             (char)' ', // space
+                             ' ', // space
                              LowerLatch,
                              AlphaLatch,
                              PunctShift,
@@ -889,13 +885,13 @@ namespace EvteNix.Pdf417
                                '>',  
                                '@',  
                                '[',
-                               (char)92,
+                               '\\',
                               ']',
                                '_',
                                '`',
                                '~',                   
                                '!',                   
-                               (char)13,//CR                   
+                               '\r',//CR                   
                                '\t',//TAB                       
                                ',',                         
                                ':',                         
@@ -933,7 +929,7 @@ namespace EvteNix.Pdf417
             int n = 0;
             for (int i = p; i + 6 <= p + numbytes; i += 6)
             {
-                ulong bd = ((ulong)inarray.TheInts[i] * 1099511627776UL +
+                ulong value = ((ulong)inarray.TheInts[i] * 1099511627776UL +
                                 (ulong)inarray.TheInts[i + 1] * 4294967296UL +
                                 (ulong)inarray.TheInts[i + 2] * 16777216UL +
                                 (ulong)inarray.TheInts[i + 3] * 65536UL +
@@ -943,11 +939,10 @@ namespace EvteNix.Pdf417
                 n += 6;
 
                 var group = new List<int>();
-                ulong bdw = bd;
                 do
                 {
-                    ulong bigmodulus = bdw % 900;
-                    bdw /= 900;
+                    ulong bigmodulus = value % 900;
+                    value /= 900;
                     group.Add(Convert.ToInt32(bigmodulus));
                 } while (group.Count < 5);
 
@@ -1032,7 +1027,7 @@ namespace EvteNix.Pdf417
                 var chval = _data.TheInts[i];
                 if (chval >= 0 && chval <= 255) continue;
 
-                if (chval == 2003)      // utf transmission
+                if (chval == BarcodeData.ReaderProgrammingMarker)      // reader initialisation
                 {
                     if (i != 0)
                     {
@@ -1045,7 +1040,7 @@ namespace EvteNix.Pdf417
                     }
                 }
 
-                else if (chval == 2001 && _data.TheInts.Count > i)
+                else if (chval == BarcodeData.EciMarker && _data.TheInts.Count > i)
                 {
                     i++;
                     continue;
