@@ -65,22 +65,22 @@ namespace EvteNix
 
             _addDigitToAi = addDigitToAi;
 
-            int outValNumberOfDigitsInAi = ai;
+            int prefix = ai;
             if (ai > 999)
-                outValNumberOfDigitsInAi = ai / 100;
+                prefix = ai / 100;
             else if (ai > 99)
-                outValNumberOfDigitsInAi = ai / 10;
+                prefix = ai / 10;
 
-            bool foundAi = false;
-            foreach (int anInt in Gs1AppIdentifiers.AisWithNumericValuesLessThan100)
+            bool hasPredefinedLength = false;
+            foreach (int predefinedLengthPrefix in Gs1AppIdentifiers.AisWithNumericValuesLessThan100)
             {
-                if (Equals(anInt, outValNumberOfDigitsInAi)) // compare Int32
+                if (predefinedLengthPrefix == prefix)
                 {
-                    foundAi = true;
+                    hasPredefinedLength = true;
                     break;
                 }
             }
-            _mustUseFnc1 = !foundAi;
+            _mustUseFnc1 = !hasPredefinedLength;
 
             _checkDigitPosition = checkDigitPosition;
             _requiresCheckDigit = checkDigitPosition > 0;
