@@ -74,11 +74,8 @@ namespace CRUFLQrCode
             // determine how many chars to return
             int retCount = Math.Min(encoded.Length - charPos, MAX_BARCODE_WIDTH);
 
-            // get just this barcode section
-            string ret = encoded.Substring(charPos, retCount);
-
-            // return the string to the caller
-            return (ret);
+            // return just this barcode section to the caller
+            return encoded.Substring(charPos, retCount);
         } // end QrCodeEncode()
 
         /// <summary>

@@ -21,16 +21,13 @@ namespace EvteNix.QrCode.QrBill
             QrBillProps p = new QrBillProps();
             for (int i = 1; i < data.Length; i += 2)
             {
-                string key, value;
-                var val = data[i + 1];
-                var valueIsGood = valueRegex.IsMatch(val);
-                if (!valueIsGood) return "[ Error: value too long ] " + val;
-                key = data[i]; value = data[i + 1]; p.SetProperty(key, value);
+                var value = data[i + 1];
+                if (!valueRegex.IsMatch(value)) return "[ Error: value too long ] " + value;
+                p.SetProperty(data[i], value);
             }
 
             // DATA
-            String result = FormatText(p);
-            return result;
+            return FormatText(p);
         }
 
         private string FormatText(QrBillProps p)
@@ -66,13 +63,11 @@ namespace EvteNix.QrCode.QrBill
             if (!String.IsNullOrEmpty(billing)) sb.Append(billing + cr);
             if (!string.IsNullOrEmpty(p.AltPmtInfAltPmt)) sb.Append(p.AltPmtInfAltPmt + cr);
             sb.Remove(sb.Length - cr.Length, cr.Length);
-            string result = (sb.ToString());
-            return result;
+            return sb.ToString();
         }
 
         private string CreateBillingInfo(QrBillProps p)
         {
-            string cr = p.NewLine;
             StringBuilder sb = new StringBuilder();
 
             if (p.RmtInfAddInfStdBkgInf?.Length > 0)            // per Barcode standard
