@@ -33,30 +33,30 @@ namespace ZalmeBex {
         //-----------------------------------------------------------------------------------------
 
         private void LoadCombos() {
-            List<string> symbol_sizes = new List<string>();
+            List<string> symbolSizes = new List<string>();
             for (var i = 41; i <= 44; i++) {
                 // Micro side length is 9 + 2n for M1-M4, for example M1 = 11 and M4 = 17.
                 var size = 9 + 2 * (i - 40);
-                symbol_sizes.Add(string.Format("{0} : {1} x {2}", "Micro QR Size M" + (i - 40), size, size));
+                symbolSizes.Add(string.Format("{0} : {1} x {2}", "Micro QR Size M" + (i - 40), size, size));
             }
 
             for (var i = 0; i < 40; i++) {
                 // QR side length grows by 4 per size, so size 1 is 21 and size 40 is 177.
                 var size = 21 + i * 4;
-                symbol_sizes.Add(string.Format("{0} : {1} x {2}", "QR Size " + (i + 1), size, size));
+                symbolSizes.Add(string.Format("{0} : {1} x {2}", "QR Size " + (i + 1), size, size));
             }
 
-            cboSymbolSize.ItemsSource = symbol_sizes;
+            cboSymbolSize.ItemsSource = symbolSizes;
             // Index 4 is "QR Size 1", the first non-Micro entry.
             cboSymbolSize.SelectedIndex = 4;
 
-            var error_correction_levels = new[]
+            var errorCorrectionLevels = new[]
                 {"1 - L", "2 - M", "3 - Q", "4 - H"};
 
-            cboErrorCorrectionLevel.ItemsSource = error_correction_levels;
+            cboErrorCorrectionLevel.ItemsSource = errorCorrectionLevels;
             cboErrorCorrectionLevel.SelectedIndex = 0;
 
-            var mode_data = new[]
+            var characterEncodings = new[]
                 {
                     "UTF-8",
                     "ISO-8859-1",
@@ -75,7 +75,7 @@ namespace ZalmeBex {
                     "ISO-2022-KR"
                 };
 
-            cboCharacterOutputEncoding.ItemsSource = mode_data;
+            cboCharacterOutputEncoding.ItemsSource = characterEncodings;
             cboCharacterOutputEncoding.SelectedIndex = 0;
 
             var gs1TextFormatData = new[]
