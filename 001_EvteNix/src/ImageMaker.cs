@@ -22,7 +22,7 @@ namespace EvteNix
 
             using (Font font = new Font(fontName, sizeInPoint))
             {
-                if (string.Equals(font.Name, fontName, StringComparison.CurrentCultureIgnoreCase) == false)
+                if (!string.Equals(font.Name, fontName, StringComparison.CurrentCultureIgnoreCase))
                 {
                     text = "Missing: " + fontName + "\nCheck installed fonts";
                 }

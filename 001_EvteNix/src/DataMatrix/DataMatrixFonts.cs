@@ -42,11 +42,9 @@ namespace EvteNix.DataMatrix
             _dataMatrix.IsGs1 = isGs1;
             _dataMatrix.QuietZoneWidth = quietZoneWidth;
             _dataMatrix.BorderWidth = borderWidth;
-            var ce = Encoding.GetEncoding(characterEncoding);
-            _dataMatrix.CharacterEncoding = ce;
+            _dataMatrix.CharacterEncoding = Encoding.GetEncoding(characterEncoding);
             _dataMatrix.LineTerminator = lineTerminator;
-            var response = _dataMatrix.Encode(strBarcode);
-            return response;
+            return _dataMatrix.Encode(strBarcode);
         }
 
         public string FormatGs1Text(string strBarcode, int textFormat = 1, bool multiLine = false)
