@@ -923,14 +923,14 @@ namespace EvteNix.DataMatrix
 
         }
 
-        private static byte State255Randomize(int value, int HowManyDataCodewordsUsedUp)
+        private static byte State255Randomize(int value, int position)
         {
-            int pseudoRandIndex = 149 * HowManyDataCodewordsUsedUp % 255 + 1;
-            int tmp = value + pseudoRandIndex;
-            if (tmp <= 255)
-                return (byte)tmp;
+            int pseudoRandIndex = 149 * position % 255 + 1;
+            int randomized = value + pseudoRandIndex;
+            if (randomized <= 255)
+                return (byte)randomized;
             else
-                return (byte)(tmp - 256);
+                return (byte)(randomized - 256);
         }
 
 
